@@ -1,0 +1,6 @@
+namespace EmbMachineSDK.Core;
+
+public interface IAppService
+{
+    string GetIpAddress();
+}

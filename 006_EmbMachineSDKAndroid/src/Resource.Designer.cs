@@ -1,0 +1,10 @@
+namespace EmbMachineSDK.Android {
+	
+	public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+	{
+		
+		public Resource()
+		{
+		}
+	}
+}

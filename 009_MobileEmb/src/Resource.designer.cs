@@ -1,0 +1,4 @@
+namespace MobileEmb;
+
+public partial class Resource : global::_Microsoft.Android.Resource.Designer.Resource {
+}
