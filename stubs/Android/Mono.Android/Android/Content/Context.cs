@@ -1,0 +1,66 @@
+// Stand-in of Android.Content.Context: the app's package, its private folders under the device's data root, system services.
+using System.Xml.Linq;
+
+namespace Android.Content
+{
+    public class Context : Java.Lang.Object
+    {
+        public const string WifiService = "wifi";
+
+        static XElement? manifest;
+
+        public Context() { }
+        public Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
+
+        internal static XElement Manifest => manifest ??= XDocument.Load(AndroidStandIn.Device.ManifestPath).Root!;
+
+        public virtual Context ApplicationContext => Android.App.Application.Context;
+        public virtual string PackageName => (string)Manifest.Attribute("package")!;
+        public virtual Android.Content.PM.PackageManager PackageManager { get; } = new();
+        public virtual Java.IO.File FilesDir => Folder("files");
+        public virtual Java.IO.File CacheDir => Folder("cache");
+
+        /// <summary>The system service of that name (Context.WifiService ...), or null.</summary>
+        public virtual Java.Lang.Object? GetSystemService(string name) => null;
+
+        static Java.IO.File Folder(string name)
+        {
+            var path = Path.Combine(AndroidStandIn.Device.DataRoot, name);
+            Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+    }
+
+    public class ContextWrapper : Context
+    {
+        public ContextWrapper() { }
+        public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum PackageInfoFlags { None = 0 }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string? PackageName { get; init; }
+        public string? VersionName { get; init; }
+    }
+
+    /// <summary>Knows the one installed app, from its manifest.</summary>
+    public class PackageManager : Java.Lang.Object
+    {
+        static readonly System.Xml.Linq.XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        public virtual PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            var manifest = Context.Manifest;
+            if ((string?)manifest.Attribute("package") != packageName) throw new NameNotFoundException(packageName);
+            return new PackageInfo { PackageName = packageName, VersionName = (string?)manifest.Attribute(AndroidNs + "versionName") };
+        }
+
+        public class NameNotFoundException(string name) : Exception(name);
+    }
+}
