@@ -17,6 +17,12 @@ namespace Android.Content
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual string PackageName => (string)Manifest.Attribute("package")!;
         public virtual Android.Content.PM.PackageManager PackageManager { get; } = new();
+        public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Shared;
+        public virtual ContentResolver ContentResolver => ContentResolver.Shared;
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public virtual void StartActivity(Intent intent) => Android.App.ActivityStack.Start(intent, this, -1);
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual Java.IO.File FilesDir => Folder("files");
         public virtual Java.IO.File CacheDir => Folder("cache");
 
@@ -53,6 +59,19 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         static readonly System.Xml.Linq.XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        /// <summary>Which activity would take the intent: the app's own, the camera (if the device has one), the browser, settings.</summary>
+        internal ComponentName? ResolveActivityFor(Intent intent)
+        {
+            if (intent.ComponentType != null) return new ComponentName(Android.App.Application.Context.PackageName, intent.ComponentType.FullName!);
+            return intent.Action switch
+            {
+                Android.Provider.MediaStore.ActionImageCapture => AndroidStandIn.Device.CameraPhoto == null ? null : new ComponentName("com.android.camera", "Camera"),
+                Intent.ActionView when intent.Data?.Scheme is "http" or "https" => new ComponentName("com.android.browser", "Browser"),
+                "android.settings.APPLICATION_DETAILS_SETTINGS" => new ComponentName("com.android.settings", "Settings"),
+                _ => null,
+            };
+        }
 
         public virtual PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {

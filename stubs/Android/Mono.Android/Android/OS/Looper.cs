@@ -99,6 +99,6 @@ namespace Android.OS
 
     public static class SystemClock
     {
-        public static long UptimeMillis() => Environment.TickCount64;
+        public static long UptimeMillis() => System.Environment.TickCount64;
     }
 }
