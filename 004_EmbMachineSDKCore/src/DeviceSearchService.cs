@@ -40,6 +40,12 @@ internal static class DeviceSearchService
                 IPAddress.Broadcast.ToString(),
             };
 
+            // A run or test points the search at one address instead (setting EMB_SEARCH_ADDRESS)
+            if (Environment.GetEnvironmentVariable("EMB_SEARCH_ADDRESS") is { Length: > 0 } searchAddress)
+            {
+                broadcast = new[] { searchAddress };
+            }
+
             //2. Init SNMP Broadcast Discover
             var discoverer = new Lextm.SharpSnmpLib.Messaging.Discoverer();
             InitDiscoverer(discoverer);
