@@ -87,7 +87,7 @@ namespace TelmeVo.Core
         /// </summary>
         /// <param name="messageEvent">The event message.</param>
         /// <param name="delay">Delay time</param>
-        public void Post(MessageEvent messageEvent, TimeSpan delay)
+        public void Post(MessageEvent messageEvent, TimeSpan delay = default)
         {
             // Truncated to whole milliseconds, so 0.9 ms runs at once and 1.9 ms waits 1 ms.
             int delayTime = (int)delay.TotalMilliseconds;

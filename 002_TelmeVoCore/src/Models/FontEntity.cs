@@ -1,4 +1,3 @@
-using Alnovel.App.ResourceFonts;
 using ScanCanvas;
 
 namespace TelmeVo.Core.Models;
@@ -28,5 +27,5 @@ public class FontEntity
     /// </summary>
     public float RecommendedMinimumSize { get; set; } = 0;
 
-    public FontType FontType { get; set; } = FontType.Normal;
+    public FontType FontType { get; set; } = FontType.Print;
 }

@@ -6,5 +6,8 @@ public enum CreateMP4Status
 {
     Creating = 0,
     Error,
-    Success
+    Success,
+    Processing = Creating,
+    Failed = Error,
+    Done = Success
 }

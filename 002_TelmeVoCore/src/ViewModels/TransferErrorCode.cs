@@ -10,5 +10,10 @@ public enum TransferErrorCode
     EmbFileSizeTooLarge,
     SendFail,
     ErrorMachineTransfer,
-    ConnectFail
+    ConnectFail,
+    Success,
+    ErrorFileSizeOver = EmbFileSizeTooLarge,
+    ErrorOutOfService = ErrorMachineTransfer,
+    ErrorSocket = SendFail,
+    ErrorConnectMachine = ConnectFail
 }

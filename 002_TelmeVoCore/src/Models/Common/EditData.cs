@@ -105,16 +105,7 @@ public enum EditorFrom
     /// </summary>
     New = 0,
     Saved = 1,
-    AutoSaved = 2
-}
-
-/// <summary>
-/// 編集画面の作図ファイルの拡張子定義
-/// </summary>
-public enum FileType
-{
-    /// <summary>
-    /// This is the only member, so it is the value of every unset FileType.
-    /// </summary>
-    DRAWING_SVG
+    AutoSaved = 2,
+    Null = New,
+    Convert = 3
 }

@@ -20,3 +20,14 @@ public enum EmbMarkShape
     Cross,
     Round
 }
+
+/// <summary>
+/// 編集画面の作図ファイルの拡張子定義
+/// </summary>
+public enum FileType
+{
+    /// <summary>
+    /// This is the only member, so it is the value of every unset FileType.
+    /// </summary>
+    DRAWING_SVG
+}

@@ -3,7 +3,7 @@ using EmbMachineSDK.Core;
 using FreeEditView.Core;
 using Newtonsoft.Json;
 using System;
-using System.ComponentModel.DataAnnotations.Schema;
+using SQLite;
 
 namespace TelmeVo.Core.Models.DataBase;
 
@@ -63,7 +63,7 @@ public class UserProfile : DatabaseModel
     /// </summary>
     public UserProfile() {
         this.EmbroideryDrawPenLineCorrection = 0;
-        this.EmbroideryDrawPenBrushMode = BrushMode.Norma;
+        this.EmbroideryDrawPenBrushMode = BrushMode.Running;
         this.EmbroideryDrawBackgroundOpacity = 40;
         // Every new instance gets its own 32-character hex id; the "N" format has no hyphens.
         UserUUID = Guid.NewGuid().ToString("N"); ;

@@ -30,6 +30,7 @@ public enum LINE_TYPE
     /// </summary>
     NONE,
     RUNNING,
+    RUN = RUNNING,
     SATIN,
 }
 

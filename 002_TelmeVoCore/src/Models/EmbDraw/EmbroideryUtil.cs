@@ -1,5 +1,4 @@
 using TelmeVo.Core.Models.Common;
-using TelmeVo.Core.Models.Data.Operations;
 using TelmeVo.Core.Models.Patterns;
 using TelmeVo.Core.Models.Services;
 using TelmeVo.Core.Models.Utils;

@@ -3,7 +3,6 @@ using TelmeVo.Access.ResponseParameters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using System.ComponentModel;
 
 namespace TelmeVo.Core.Models.Patterns
 {

@@ -52,6 +52,7 @@ namespace TelmeVo.Core.Models.Patterns
                 R = brotherColor.R,
                 G = brotherColor.G,
                 B = brotherColor.B,
+                BrandCode = brotherColor.BrandCode,
                 BrandName = brotherColor.BrandName,
                 ColorName = brotherColor.ColorName
             };

@@ -114,7 +114,8 @@ namespace TelmeVo.Core.Models.Utils
             {
                 var content = new StringContent(JsonConvert.SerializeObject(msg));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                var response = await httpClient.PostAsync(TargetUrl, content);
+                // A run or test points the upload at a receiver of its own (setting USAGE_LOG_URL)
+                var response = await httpClient.PostAsync(Environment.GetEnvironmentVariable("USAGE_LOG_URL") is { Length: > 0 } url ? url : TargetUrl, content);
                 return response.StatusCode == System.Net.HttpStatusCode.OK;
             }
             catch { return false; }

@@ -3,7 +3,9 @@ namespace TelmeVo.Core.Models.Utils;
 public enum SaveType
 {
     /// <summary>
-    /// This is the only member, so it is also the default.
+    /// Drawing is 0, so it is the default. Embroidery is saved the same way as fcmx.
     /// </summary>
-    Drawing = 0
+    Drawing = 0,
+    fcmx,
+    Embroidery = fcmx
 }

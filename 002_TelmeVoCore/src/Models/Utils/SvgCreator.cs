@@ -1,10 +1,5 @@
-using TelmeVo.ASCII;
 using TelmeVo.Core.Models.Common;
-using TelmeVo.Core.Models.ConvertUtils;
-using TelmeVo.Core.Models.ConvertUtils.Core;
-using TelmeVo.Core.Models.Framework;
 using TelmeVo.Core.Models.Services;
-using EmbMachineSDK.Core;
 using ScanCanvas;
 using ScanCanvas.Core;
 using ScanCanvas.Extentions;
@@ -19,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Unity.Ioc;
 
 namespace TelmeVo.Core.Models.Utils
 {
@@ -29,7 +23,7 @@ namespace TelmeVo.Core.Models.Utils
         public const string DRAWING_THUMBNAIL = ".drawing_thumbnail";
         public const string DRAWING_JSON = ".drawing_json";
 
-        public static bool CheckFileName(string fileName)
+        public static bool CheckFileName(this string fileName)
         {
             if (string.IsNullOrEmpty(fileName))
                 return false;
@@ -43,7 +37,7 @@ namespace TelmeVo.Core.Models.Utils
             return true;
         }
 
-        public static string GetDefaultFileName() => TelmeVo.Resources.AppLanguage.I18N.EditSaveDialogPlaceholder;
+        public static string GetDefaultFileName() => I18N.EditSaveDialogPlaceholder;
 
         public static void DeleteAppCahceFloder()
         {
