@@ -2,7 +2,6 @@ using TelmeVo.Core.Models.Patterns;
 using TelmeVo.Core.Models.Utils;
 using ScanCanvas;
 using ScanCanvas.Figure;
-using ScanCanvas.General;
 using ScanCanvas.Structures;
 
 namespace TelmeVo.Core.Models.Utils;
