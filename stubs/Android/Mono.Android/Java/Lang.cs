@@ -7,6 +7,7 @@ namespace Java.Lang
         public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
         public IntPtr Handle => IntPtr.Zero;
         public Class Class => Class.FromType(GetType());
+        public virtual bool Equals(Object? obj) => ReferenceEquals(this, obj);
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         public static implicit operator Object(string value) => new String(value);
         public static implicit operator Object(int value) => new Integer(value);

@@ -16,7 +16,9 @@ namespace Java.Nio
     {
         internal readonly byte[] Data;
         ByteBuffer(int capacity) { Data = new byte[capacity]; }
+        ByteBuffer(byte[] data) { Data = data; }
         public static ByteBuffer AllocateDirect(int capacity) => new(capacity);
+        public static ByteBuffer Wrap(byte[] array) => new(array);
         public ByteBuffer Order(ByteOrder order) => this;
         public FloatBuffer AsFloatBuffer() => new(this);
     }

@@ -27,7 +27,11 @@ namespace Android.Content
         public virtual Java.IO.File CacheDir => Folder("cache");
 
         /// <summary>The system service of that name (Context.WifiService ...), or null.</summary>
-        public virtual Java.Lang.Object? GetSystemService(string name) => null;
+        public virtual Java.Lang.Object? GetSystemService(string name) => name switch
+        {
+            WifiService => Android.Net.Wifi.WifiManager.Shared,
+            _ => null,
+        };
 
         static Java.IO.File Folder(string name)
         {
