@@ -267,15 +267,16 @@ namespace Android.Views
             return null;
         }
 
-        /// <summary>No measuring: each child is put at the top left with its fixed size, or its parent's size.</summary>
+        /// <summary>No measuring: each child is put at the top left with its fixed size, or else (match_parent, wrap_content,
+        /// 0dp for constraints or weights) its parent's size.</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             foreach (var c in children)
             {
                 if (c.Visibility == ViewStates.Gone) continue;
                 var p = c.LayoutParameters;
-                int w = p != null && p.Width >= 0 ? p.Width : r - l;
-                int h = p != null && p.Height >= 0 ? p.Height : b - t;
+                int w = p != null && p.Width > 0 ? p.Width : r - l;
+                int h = p != null && p.Height > 0 ? p.Height : b - t;
                 int x = p is MarginLayoutParams m ? m.LeftMargin : 0, y = p is MarginLayoutParams m2 ? m2.TopMargin : 0;
                 c.Layout(x, y, x + w, y + h);
             }
