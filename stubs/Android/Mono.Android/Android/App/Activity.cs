@@ -87,9 +87,9 @@ namespace Android.App
         internal void PerformStart() { OnStart(); LifeState = State.Started; DispatchFragments(State.Started); }
         internal void PerformRestart() { OnRestart(); PerformStart(); }
         internal void PerformResume() { OnResume(); LifeState = State.Resumed; Window.Attach(); DispatchFragments(State.Resumed); }
-        internal void PerformPause() { DispatchFragments(State.Paused); OnPause(); LifeState = State.Paused; }
-        internal void PerformStop() { DispatchFragments(State.Stopped); OnStop(); LifeState = State.Stopped; OnSaveInstanceState(new Bundle()); }
-        internal void PerformDestroy() { DispatchFragments(State.Destroyed); OnDestroy(); LifeState = State.Destroyed; Window.Detach(); }
+        internal void PerformPause() { OnPause(); DispatchFragments(State.Paused); LifeState = State.Paused; }
+        internal void PerformStop() { OnStop(); DispatchFragments(State.Stopped); LifeState = State.Stopped; OnSaveInstanceState(new Bundle()); }
+        internal void PerformDestroy() { OnDestroy(); DispatchFragments(State.Destroyed); LifeState = State.Destroyed; Window.Detach(); }
         internal void PerformActivityResult(int requestCode, Result resultCode, Intent? data) => OnActivityResult(requestCode, resultCode, data);
     }
 

@@ -104,7 +104,7 @@ namespace Android.Views
                 if (e.Name.LocalName == "group") { Add(e, menu); continue; }
                 if (e.Name.LocalName != "item") continue;
                 var a = new XmlAttributeSet(e);
-                var item = new StandInMenu.Item(menu, a.GetAttributeResourceValue(XmlAttributeSet.AndroidNs, "id", 0))
+                var item = new StandInMenu.Item(a.GetAttributeResourceValue(XmlAttributeSet.AndroidNs, "id", 0))
                 {
                     Title = XmlAttributeSet.Text(a, "title"),
                     Icon = a.GetAttributeResourceValue(XmlAttributeSet.AndroidNs, "icon", 0),
@@ -156,7 +156,7 @@ namespace Android.Views
         public bool PerformIdentifierAction(int id, int flags) =>
             FindItem(id) is { IsEnabled: true, IsVisible: true } item && (ItemAction?.Invoke(item) ?? false);
 
-        internal sealed class Item(StandInMenu menu, int id) : Java.Lang.Object, IMenuItem
+        internal sealed class Item(int id) : Java.Lang.Object, IMenuItem
         {
             public int ItemId { get; } = id;
             public string? Title { get; set; }
