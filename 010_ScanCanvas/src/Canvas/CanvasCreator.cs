@@ -11,6 +11,9 @@ namespace ScanCanvas.Canvas {
 
 		public object Main { get; private set; }
 
+		public CanvasCreator() : this(null) {
+		}
+
 		public CanvasCreator(object root) {
 			Root = root;
 			viewSize = new ViewSize();

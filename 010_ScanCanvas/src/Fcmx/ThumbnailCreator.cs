@@ -118,7 +118,7 @@ namespace ScanCanvas.Fcmx
                 {
                     // Pixels at 90% brightness or more set their bit, so white is 1 and black
                     // lines are 0.
-                    if (GetBrightness(pixels[y * width + x]) >= 0.9f)
+                    if (GetBrightness(pixels[y * width + x]) >= 90)
                     {
                         // The leftmost pixel goes into the high bit of each byte.
                         bit |= (byte)(1 << (7 - x % 8));

@@ -236,10 +236,10 @@ namespace ScanCanvas.SCUIElements
             if (isStretching)
             {
                 // The field is set directly so no view update fires; scaling then goes into the
-                // stored transform about the origin.
+                // stored transform about oldPoint.
                 tempTransform = SKMatrix.Empty;
             }
-            StretchImage(scaleX, scaleY, 0, 0);
+            StretchImage(scaleX, scaleY, oldPoint.X, oldPoint.Y);
         }
 
         public override void ChangeAngleAndFigures(double angle, IRestoreData restoreData)

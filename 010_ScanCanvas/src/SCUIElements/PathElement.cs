@@ -87,7 +87,7 @@ namespace ScanCanvas.SCUIElements
 
         protected override IFigure AddFigure(IManager manager)
         {
-            return manager.FigureBuilder.Build(FigureType.Area, "");
+            return manager.FigureBuilder.Build(FigureType.Path, "");
         }
     }
 }

@@ -25,6 +25,8 @@ namespace ScanCanvas.SCUIElements
         /// write it directly.
         /// </summary>
         protected IShape mShape;
+        protected IShape Content => mShape;
+        protected IShape shape => mShape;
 
         /// <summary>
         /// 绘图模板类型(1为路径类型,2为图片类型)
@@ -89,7 +91,7 @@ namespace ScanCanvas.SCUIElements
             }
             set
             {
-                SetProperty(ref height, value, UpdateElement.WIDTH);
+                SetProperty(ref height, value, UpdateElement.HEIGHT);
             }
         }
 

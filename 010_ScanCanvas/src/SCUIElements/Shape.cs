@@ -7,8 +7,6 @@ using ScanCanvas.Figure.Svg.Transforms;
 using ScanCanvas.Geometry;
 using ScanCanvas.Misc;
 using ScanCanvas.Skia;
-using ScanCanvas.Skia.Figure;
-using ScanCanvas.Skia.Figure.Paint;
 using ScanCanvas.Structures;
 using SkiaSharp;
 using System;

@@ -16,6 +16,7 @@ namespace ScanCanvas.Skia
         {
             //色調変換なし元画像のまま
             None,
+            Normal = None,
             //クローム
             Chrome,
             //フェードアウト

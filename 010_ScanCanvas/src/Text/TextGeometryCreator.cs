@@ -130,7 +130,7 @@ namespace ScanCanvas.Text
             }
 
 
-            var (embSVG, maxFontSize) = GetEmbFontWithFontHeight(leastHeight, textPath.Text, maxHeight, leastWidth, maxWidth, ScanCanvas.Geometry.UnitConverter.SCToMM(textPath.Owner?.Parent?.Items.Items.OfType<Figure.BaseFreeForm>().SingleValue(f => f.IsTextObject == false)?.Width.GetValueOrDefault() ?? 0), spacing);
+            var (embSVG, maxFontSize) = GetEmbFontWithFontHeight(leastHeight, textPath.Text, maxHeight, leastWidth, maxWidth, ScanCanvas.Geometry.UnitConverter.SCToMM(textPath.Owner?.Parent?.Items.Items.OfType<Figure.BaseFreeForm>().SingleValue(f => f.IsTextObject == false)?.Width ?? 0), spacing);
             // The generator's chosen size replaces the requested font size.
             textPath.FontSize = maxFontSize;
             var svgParseResult = SvgParser.ParseXml(embSVG, null);
