@@ -33,8 +33,6 @@ namespace ScanCanvas.Collections
             return Items.Count - 1;
         }
 
-        public void Insert(int index, T item) => Items.Insert(index, item);
-
         public bool Remove(T item) => Items.Remove(item);
 
         /// <summary>
