@@ -117,6 +117,12 @@ public class SvgFcmxTests
         Assert.Equal((200, 200), (bitmap.Width, bitmap.Height));
         Assert.True(bitmap.GetPixel(100, 100).Red < 100);
         Assert.True(bitmap.GetPixel(100, 50).Red > 200);
+
+        // On a 12 inch canvas the mat picture (an SVG resource, drawn through SKSvg) is white, the background #F6F7F9.
+        manager.CanvasManager.AddMat(CanvasMatType.Size_12, typeof(TelmeVo.Resource.ResourcesLoader).Assembly.FullName!, "mat_12.svg");
+        manager.SetCanvasType(CanvasMatType.In12P);
+        using var mat = SKBitmap.Decode(Convert.FromBase64String(manager.ThumbnailCreator.CreateFCMXThumbnail(new ThumbnailSetting { MaxSize = 200 })));
+        Assert.Equal(SKColors.White, mat.GetPixel(150, 150));
     }
 
     [Fact]
