@@ -1,12 +1,14 @@
 using TelmeVo.Core.Models.Common;
+using TelmeVo.Core.Models.DataBase;
+using TelmeVo.Core.Models.EmbDraw;
 using TelmeVo.Core.Models.Services;
-using Xunit;
 
 namespace TelmeVo.Tests;
 
 /// <summary>
 /// 002 as the app starts it: the device's data folder (a temp folder here) and the services the app registers in ICM.
-/// Classes that use the process-wide DataContext join the "Core" collection so they never run at once.
+/// Classes that use the process-wide DataContext join the "Machine" collection (with the searches, whose EMB_SEARCH_ADDRESS
+/// is process-wide too) so they never run at once; those that draw join "ScanCanvas" (its settings are global).
 /// </summary>
 public static class CoreSetup
 {
@@ -21,12 +23,25 @@ public static class CoreSetup
             AndroidStandIn.Device.DataRoot = Directory.CreateTempSubdirectory("telmevo-core").FullName;
             ICM.RegisterType<IFileService, FileServiceBase>();
             ICM.RegisterInstance<IEnvironmentService>(new EnvironmentServiceBase());
+            ICM.RegisterType<IFontService, FontService>();
+            _ = DataContext.Instance; // clears the (still empty) cache folder, as at the app's start
             done = true;
         }
     }
-}
 
-[CollectionDefinition("Core")]
-public class CoreCollection
-{
+    /// <summary>The stitch engine as 001's FontServiceProvider hands it to 002 (the 100 x 100 mm hoop).</summary>
+    private sealed class FontService : IFontService
+    {
+        public string GetDrawingPesx(nint ptr, int vectorNum, HOOP_SIZE size, bool isUsedHoopMask)
+        {
+            var engine = MobileEmb.MobileEmbUtil.Instance();
+            return engine.GetDrawingPesx(engine.GetDrawingPesxStringCount(ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask), ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask);
+        }
+
+        public string GetDrawingDst(nint ptr, int vectorNum, HOOP_SIZE size, bool isUsedHoopMask)
+        {
+            var engine = MobileEmb.MobileEmbUtil.Instance();
+            return engine.GetDrawingDst(engine.GetDrawingDstStringCount(ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask), ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask);
+        }
+    }
 }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TelmeVo.Tests;
 
-[Collection("Core")]
+[Collection("Machine")]
 public class StorageTests
 {
     public StorageTests() => CoreSetup.Ensure();

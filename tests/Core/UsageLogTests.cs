@@ -7,7 +7,7 @@ using Xunit;
 namespace TelmeVo.Tests;
 
 /// <summary>LoggerManager's counts and upload, against the stand-in receiver (USAGE_LOG_URL points the upload at it).</summary>
-[Collection("Core")]
+[Collection("Machine")]
 public class UsageLogTests : IDisposable
 {
     private readonly UsageLogReceiver _receiver = UsageLogReceiver.Start();

@@ -6,6 +6,9 @@ public class CommonColor
 {
     private readonly SKColor skcolor;
     public const string ColorAccent = "#4C6AD9";
+    public byte R => skcolor.Red;
+    public byte G => skcolor.Green;
+    public byte B => skcolor.Blue;
     public CommonColor(int r, int g, int b,int a = 255)
     {
         // Convert.ToByte throws when a component is outside 0 to 255.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using SkiaSharp;
 using ScanCanvas;
-using ScanCanvas.Vector;
 using ScanCanvas.Geometry;
 using ScanCanvas.Structures;
 using ScanCanvas.Skia;

@@ -4,6 +4,7 @@ using TelmeVo.Core.Models.Services;
 using TelmeVo.Core.Models.Utils;
 using ScanCanvas;
 using ScanCanvas.Figure.Svg.Color;
+using ScanCanvas.Figure.LineProperty;
 using ScanCanvas.Geometry;
 using ScanCanvas.Structures;
 using System;
@@ -47,7 +48,7 @@ public class EmbroideryUtil
         {
             ObjectId = "0",
             PesxContent = pesx,
-            Name = pattern.Name,
+            Name = pattern?.Name,
             ThumbnailPath = thumbnailPath,
             WidthMM = bounds.Width / 100,
             HeightMM = bounds.Height / 100,

@@ -1,8 +1,7 @@
 using TelmeVo.Core.Models.Patterns;
 using ScanCanvas;
 using ScanCanvas.Figure;
-using ScanCanvas.General;
-using ScanCanvas.Geometry.UnitConverter;
+using ScanCanvas.Geometry;
 using ScanCanvas.Structures;
 
 namespace TelmeVo.Core.Models.Utils
@@ -40,7 +39,7 @@ namespace TelmeVo.Core.Models.Utils
         /// <param name="height"></param>
         /// <param name="unit"></param>
         /// <returns></returns>
-        public static IFreeForm AddImageElement(this IManager manager, string base64Image, double x, double y, double width, double height, Unit unit, bool autoSelect = true)
+        public static IFreeForm AddImageElement(this IManager manager, string base64Image, double x, double y, double width, double height, UnitConverter.Unit unit, bool autoSelect = true)
         {
             IFreeForm freeFormImage = new FreeFormBuilder(FigureType.Image, base64Image).Build(manager);
             freeFormImage.StretchBySize(width, height, PointPosition.TopLeft, unit);
@@ -123,7 +122,7 @@ namespace TelmeVo.Core.Models.Utils
             {
                 foreach (var sco in scanCanvasObjects)
                 {
-                    sco.MoveBy(-point.X, -point.Y, Unit.mm);
+                    sco.MoveBy(-point.X, -point.Y, UnitConverter.Unit.mm);
                 }
             }
         }
@@ -141,7 +140,7 @@ namespace TelmeVo.Core.Models.Utils
             point.SubXY(manager.CanvasManager.CanvasBack.WorkAreaFromCanvasOrigin.TopLeft);
             foreach (var freeForm in freeForms)
             {
-                freeForm.MoveBy(-point.X, -point.Y, Unit.mm);
+                freeForm.MoveBy(-point.X, -point.Y, UnitConverter.Unit.mm);
             }
         }
     }

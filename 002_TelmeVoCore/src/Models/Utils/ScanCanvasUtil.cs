@@ -6,7 +6,6 @@ using SkiaSharp.Extended.Svg;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using ScanCanvas;
-using ScanCanvas.Utils;
 using ScanCanvas.Figure.Svg;
 using ScanCanvas.Fcmx;
 using ScanCanvas.Figure;
@@ -15,12 +14,10 @@ using ScanCanvas.Canvas;
 using ScanCanvas.Text;
 using ScanCanvas.Geometry;
 using ScanCanvas.Group;
-using ScanCanvas.Geometry.UnitConverter;
-using ScanCanvas.IO;
+using static ScanCanvas.Geometry.UnitConverter;
 using ScanCanvas.Figure.Paint;
 using ScanCanvas.Structures;
 using ScanCanvas.Figure.LineProperty;
-using ScanCanvasText = ScanCanvas.Text.Text;
 using TelmeVo.Resource;
 using TelmeVo.Core.Models.Services;
 using TelmeVo.Core.Models.DataBase;
@@ -538,7 +535,7 @@ public partial class ScanCanvasUtil
                  CanvasMatType.Size_Custom,
                  w,
                  h,
-                 Unit.Pixel
+                 UnitConverter.Unit.Pixel
                 );
         }
         else
@@ -565,12 +562,12 @@ public partial class ScanCanvasUtil
             var point = r.TopLeft;
             foreach (var freeform in freeforms)
             {
-                ((IScanCanvasObject)freeform).MoveBy(-point.X + offsetx, -point.Y + offsety, Unit.mm);
+                ((IScanCanvasObject)freeform).MoveBy(-point.X + offsetx, -point.Y + offsety, UnitConverter.Unit.mm);
             }
 
             // The canvas size adds the offset once, so the margin exists only on the left and top.
             // A 100 × 50 mm union gives a 300 × 250 mm canvas.
-            manager.SetCanvasType(CanvasMatType.Size_EmbCustom, r.Width + offsetx, r.Height + offsety, Unit.mm);
+            manager.SetCanvasType(CanvasMatType.Size_EmbCustom, r.Width + offsetx, r.Height + offsety, UnitConverter.Unit.mm);
         }
     }
 

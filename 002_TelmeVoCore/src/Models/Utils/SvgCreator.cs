@@ -2,10 +2,7 @@ using TelmeVo.Core.Models.Common;
 using TelmeVo.Core.Models.Services;
 using ScanCanvas;
 using ScanCanvas.Core;
-using ScanCanvas.Extentions;
 using ScanCanvas.Fcmx;
-using ScanCanvas.Fcmx.Structures;
-using ScanCanvas.Infrastructure.Helpers;
 using ScanCanvas.Structures;
 using SkiaSharp;
 using System;
@@ -259,8 +256,9 @@ namespace TelmeVo.Core.Models.Utils
             ICM.Resolve<IFileService>().WriteAllText(jsonPath.GetMycreaionsSavePath(), Newtonsoft.Json.JsonConvert.SerializeObject(savedThumbnail));
 
             // The earlier folder of this creation is deleted only after all three new files are
-            // written, so a failed write leaves the previous copy in place.
-            if (!string.IsNullOrEmpty(ThumbnailPath))
+            // written, so a failed write leaves the previous copy in place; a save into that same
+            // folder (same name, same second) keeps it.
+            if (!string.IsNullOrEmpty(ThumbnailPath) && Path.GetDirectoryName(ThumbnailPath) != Path.GetDirectoryName(thumbnailPath.GetMycreaionsSavePath()))
             {
                 ICM.Resolve<IFileService>().DeleteDirectory(Path.GetDirectoryName(ThumbnailPath)!);
             }
@@ -287,8 +285,8 @@ namespace TelmeVo.Core.Models.Utils
                     if (!autoSave)
                     {
                         drawSvg = InsertEmbDrawDataInfo(drawSvg);
-                        // If inserting the thumbnail returns null, the SVG without it is kept.
-                        drawSvg = SvgUtil.InsertTelvarixThumbnail(drawSvg, GetThumbnail()) ?? drawSvg;
+                        // If inserting the thumbnail fails (an empty result), the SVG without it is kept.
+                        drawSvg = SvgUtil.InsertTelvarixThumbnail(drawSvg, GetThumbnail()) is { Length: > 0 } withThumbnail ? withThumbnail : drawSvg;
                     }
                     drawSvgBytes = System.Text.Encoding.UTF8.GetBytes(drawSvg);
                 }

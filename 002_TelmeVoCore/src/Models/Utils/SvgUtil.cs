@@ -372,7 +372,7 @@ namespace TelmeVo.Core.Models.Utils
             SKSvg skSvg = new SKSvg(new SKSize(width, height));
             skSvg.Load(svgStream);
 
-            using FileStream pngStream = new FileStream(savePath, FileMode.OpenOrCreate);
+            using FileStream pngStream = new FileStream(savePath, FileMode.Create);
             using SKBitmap bitmap = new SKBitmap(width, height);
             using SKCanvas canvas = new SKCanvas(bitmap);
             canvas.DrawPicture(skSvg.Picture);
