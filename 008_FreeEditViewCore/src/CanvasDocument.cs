@@ -449,7 +449,6 @@ public class CanvasDocument : IDisposable
     public void CreateNew(FreeEditCanvasSize sizeModel)
     {
         this.DrawManager.CreateNew("");
-        this.DrawManager.HistoryManager.Clear();
         // Fixed mats take their size from the type. Only FreeSize uses the given width and height,
         // in mm.
         if (sizeModel.MatType != CanvasMatType.FreeSize)
@@ -460,6 +459,7 @@ public class CanvasDocument : IDisposable
         {
             this.DrawManager.SetCanvasType(sizeModel.MatType, sizeModel.Width, sizeModel.Height, UnitConverter.Unit.MM);
         }
+        this.DrawManager.HistoryManager.Clear();
     }
 
     /// <summary>

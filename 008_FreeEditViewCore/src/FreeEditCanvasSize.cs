@@ -1,5 +1,5 @@
 using ScanCanvas;
-using ScanCanvas.Gesture;
+using Canvas = ScanCanvas.Canvas;
 using SkiaSharp;
 
 namespace FreeEditView.Core
@@ -128,7 +128,7 @@ namespace FreeEditView.Core
                     }
                 case CanvasMatType.LegalL:
                     {
-                        return (Canvas.CanvasSizeInfo.LegalL.AllHeight, Canvas.CanvasSizeInfo.LegalL.AllWidth);
+                        return (Canvas.CanvasSizeInfo.LegalL.AllWidth, Canvas.CanvasSizeInfo.LegalL.AllHeight);
                     }
                 // CustomSize and any unlisted format yield (0, 0), so the format-only constructor
                 // gives a zero-sized canvas for them.

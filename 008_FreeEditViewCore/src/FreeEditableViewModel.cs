@@ -92,7 +92,9 @@ namespace FreeEditView.Core
         public SKImage Cache;
         public enum TouchState
         {
-            Began, End
+            Began, End,
+            ActionDown = Began, Touched = Began,
+            ActionUp = End, NotTouch = End
         }
 
         public FreeEditMode EditMode

@@ -83,11 +83,11 @@ namespace FreeEditView.Core
         /// </summary>
         private static DoublePoint RotateBy(this DoublePoint current, double angle, DoublePoint center)
         {
-            // Converts degrees to radians and applies the negated angle. For example, 90 moves an
-            // offset of (1, 0) to (0, -1) from the centre.
+            // Converts degrees to radians. With y pointing down, 90 moves an offset of (1, 0) to
+            // (0, 1) from the centre, the way the canvas turns its objects.
             double rotAngle = angle * Math.PI / 180;
-            double x = (current.X - center.X) * Math.Cos(-rotAngle) - (current.Y - center.Y) * Math.Sin(-rotAngle) + center.X;
-            double y = (current.X - center.X) * Math.Sin(-rotAngle) + (current.Y - center.Y) * Math.Cos(-rotAngle) + center.Y;
+            double x = (current.X - center.X) * Math.Cos(rotAngle) - (current.Y - center.Y) * Math.Sin(rotAngle) + center.X;
+            double y = (current.X - center.X) * Math.Sin(rotAngle) + (current.Y - center.Y) * Math.Cos(rotAngle) + center.Y;
             return new DoublePoint(x, y);
         }
     }

@@ -1,6 +1,4 @@
 using ScanCanvas.Core;
-using ScanCanvas.Core.Shapes;
-using ScanCanvas.Core.Shapes.Helpers;
 
 
 
@@ -18,7 +16,18 @@ namespace FreeEditView.Core
       Eraser,
       PatternSelect,
       BackgroundSelect,
-      BackgroundEdit
+      BackgroundEdit,
+      Pritntting,
+      Cutting,
+      ImageTracing,
+      // The names the app (001) and the core (002) use for the modes above
+      Select = ObjectSelect,
+      Edit = ObjectEdit,
+      Draw = PenDraw,
+      BackgroundImage = BackgroundSelect,
+      Sew = BackgroundEdit,
+      Sewing = BackgroundEdit,
+      Preview = None
    }
 
 
@@ -34,7 +43,9 @@ namespace FreeEditView.Core
    public enum BrushMode
    {
       Running,
-      Satin
+      Satin,
+      Pen = Running,
+      Norma = Running
    }
 
    /// <summary>
