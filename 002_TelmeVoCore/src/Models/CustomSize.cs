@@ -1,5 +1,5 @@
 using FreeEditView.Core;
-using ScanCanvas.Canvas;
+using ScanCanvas;
 using ScanCanvas.Structures;
 using System.Globalization;
 

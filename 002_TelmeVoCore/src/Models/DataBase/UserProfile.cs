@@ -63,7 +63,7 @@ public class UserProfile : DatabaseModel
     /// </summary>
     public UserProfile() {
         this.EmbroideryDrawPenLineCorrection = 0;
-        this.EmbroideryDrawPenBrushMode = BrushMode.Running;
+        this.EmbroideryDrawPenBrushMode = BrushMode.Norma;
         this.EmbroideryDrawBackgroundOpacity = 40;
         // Every new instance gets its own 32-character hex id; the "N" format has no hyphens.
         UserUUID = Guid.NewGuid().ToString("N"); ;

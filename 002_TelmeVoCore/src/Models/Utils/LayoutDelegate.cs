@@ -9,6 +9,7 @@ using FreeEditView.Core;
 using Microsoft.Maui.Devices;
 using ScanCanvas;
 using ScanCanvas.Figure;
+using LineProperty = ScanCanvas.Figure.LineProperty;
 using ScanCanvas.Geometry;
 using ScanCanvas.SCUIElements;
 using ScanCanvas.Skia;
@@ -113,8 +114,11 @@ namespace TelmeVo.Core.Models.Utils
                 {
                     item.MoveBy(StartXForDrawing, StartYForDrawing, UnitConverter.Unit.Cm);
                     item.UpdateFigurePoint();
-                    EmbroideryUtil.SetFreeFormInWorkArea(Manager);
                 }
+            }
+            if (loadWithCenter)
+            {
+                EmbroideryUtil.SetFreeFormInWorkArea(Manager);
             }
             
             // Loading is not meant to be undoable, so the history is cleared once all the shapes
@@ -285,6 +289,7 @@ namespace TelmeVo.Core.Models.Utils
             canvas.Restore();
 
             // UI对象画到界面上
+            canvas.Save();
             canvas.SetMatrix(SKMatrix.CreateScaleTranslation((float)UICS.Scale, (float)UICS.Scale, (float)(UICS.OffsetX + drawRect.Left), (float)(UICS.OffsetY + drawRect.Top))); // 先恢复到初始状态
             // 选中组画边框
             if(Manager.SelectionManager.SelectionGroup.Items.Items.Count > 0 && IsSelectedState)
@@ -465,7 +470,7 @@ namespace TelmeVo.Core.Models.Utils
                         threadColor.ColorCode = match["x-bilemb-threadcode"]?.PadLeft(3, '0') ?? "0";
                     }
                 }
-                ThreadInfos.Add(new NeedleThreadInfo(count: stitchCount, threadColor: threadColor));
+                ThreadInfos.Add(new NeedleThreadInfo(stitch: stitchCount, color: threadColor));
             }
         }
     }

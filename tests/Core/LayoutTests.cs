@@ -1,0 +1,35 @@
+using SkiaSharp;
+using TelmeVo.Core.Models.EmbDraw;
+using TelmeVo.Core.Models.Utils;
+using Xunit;
+
+namespace TelmeVo.Tests;
+
+/// <summary>The transfer preview's LayoutDelegate on the PESX of a drawing made as the editor makes it.</summary>
+[Collection("ScanCanvas")]
+public class LayoutTests
+{
+    public LayoutTests() => CoreSetup.Ensure();
+
+    [Fact(Skip = "LayoutDelegate reads AppInfo.VersionString, the android:versionName that 001's AndroidManifest.xml does not carry yet")]
+    public void LayoutDelegateLoadsThePesxReportsStitchesAndThreadsAndPaintsIt()
+    {
+        var (_, pesx) = EmbroideryUtil.CreatePesx(EmbroideryTests.Drawing(), HOOP_SIZE.W100_H100);
+        using var layout = new LayoutDelegate(ScanCanvasUtil.CreatePreviewManager(false, false, false), pesx);
+        layout.SetTransferPesx(pesx);
+
+        Assert.Equal(PesxToPen.ConvertEmb(pesx).Buffer.Length / 4, layout.TotalStitchCount);
+        Assert.Equal([("900", 13), ("405", 13)], layout.ThreadInfos.Select(t => (t.Color.ColorCode, t.Color.BrandCode)));
+        Assert.All(layout.ThreadInfos, t => Assert.True(t.StitchCount > 0));
+        Assert.Equal(layout.TotalStitchCount, layout.ThreadInfos.Sum(t => t.StitchCount));
+
+        using var bitmap = new SKBitmap(400, 400);
+        using var canvas = new SKCanvas(bitmap);
+        layout.PaintForEmbLayout(canvas, 400, 400);
+        Assert.True(canvas.TotalMatrix.IsIdentity); // the canvas is handed back as it came
+        // the 304 mm artboard spans x and y 93..306; the drawing lies near its top left corner, inside the border
+        var dark = 0;
+        for (int x = 95; x < 200; x++) for (int y = 95; y < 200; y++) if (bitmap.GetPixel(x, y).Red < 64) dark++;
+        Assert.True(dark > 100, $"{dark} dark pixels");
+    }
+}
