@@ -8,6 +8,7 @@ using Android.Media;
 using SkiaSharp;
 using Android.Runtime;
 using static Android.Content.ClipData;
+using Orientation = Android.Media.Orientation;
 
 namespace TelmeVo.android.ServicesProvider
 {
@@ -44,7 +45,7 @@ namespace TelmeVo.android.ServicesProvider
         /// </summary>
         /// <param name="stream">图片流</param>
         /// <param name="maxSize">图片最大尺寸</param>
-        public (byte[] bytes, int width, int height) CompressImage(Stream stream, int maxSize = 960)
+        public (byte[], int, int) CompressImage(Stream stream, int maxSize = 960)
         {
             // The EXIF orientation is read first because the pixel decode below drops it; the
             // stream must be seekable for the rewinds.
@@ -133,7 +134,7 @@ namespace TelmeVo.android.ServicesProvider
         /// 处理图片 压缩图片
         /// </summary>
         /// <param name="stream">图片流</param> 
-        public (byte[] bytes, int width, int height, bool isOverSize) DecodeImage(Stream stream,Extension extension, bool checkModifyImageSize = false)
+        public (byte[], int, int, bool) DecodeImage(Stream stream,Extension extension, bool checkModifyImageSize = false)
         {
             // BMP and PNG keep a lossless PNG encoding; every other extension becomes JPEG.
             Bitmap.CompressFormat  format = extension == Extension.BMP || extension == Extension.PNG ? Bitmap.CompressFormat.Png : Bitmap.CompressFormat.Jpeg;
@@ -168,7 +169,7 @@ namespace TelmeVo.android.ServicesProvider
                                 return (null, 0, 0, true);
                             }
                             var result = CompressImageOverSize(memoryStream.ToArray(), resultBitmap.Width, resultBitmap.Height, 20);
-                            return (result.bytes, result.width, result.height, false);
+                            return (result.Item1, result.Item2, result.Item3, false);
                         }
 
                     }
@@ -235,7 +236,7 @@ namespace TelmeVo.android.ServicesProvider
         /// Recursive shrink: each pass scales both sides by the byte ratio and re-encodes as JPEG
         /// until the data fits.
         /// </summary>
-        public (byte[] bytes, int width, int height) CompressImageOverSize(byte[] bytes, int width, int height, int maxSize = 20)
+        public (byte[], int, int) CompressImageOverSize(byte[] bytes, int width, int height, int maxSize = 20)
         {
             try
             {
@@ -268,6 +269,15 @@ namespace TelmeVo.android.ServicesProvider
             }
         }
 
+
+        /// <summary>
+        /// Image bytes over maxSize MB are shrunk as by the byte[] overload; anything else is returned
+        /// as it is.
+        /// </summary>
+        public object CompressImageOverSize(object obj, int maxSize = 20)
+        {
+            return obj is byte[] bytes ? CompressImageOverSize(bytes, 0, 0, maxSize).Item1 : obj;
+        }
 
         /// <summary>
         /// 按质量压缩图片并压缩体积

@@ -24,7 +24,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using TelmeVo.android.Views.Activitys;
-using static TelmeVo.android.Views.Base.ActivityResultLauncher;
 using static TelmeVo.android.Views.ImagePicker.SinglePhotoAdapter;
 using System.Threading.Tasks;
 using TelmeVo.Core;
@@ -41,7 +40,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Android;
 using FreeEditView.Android.Views;
 using FreeEditView.Core;
-using static TelmeVo.android.Views.ColorPickerFragment;
 using TelmeVo.android.Views.Base;
 using TelmeVo.Core.Models.EmbDraw;
 
@@ -652,9 +650,9 @@ namespace TelmeVo.android.Views
 			InitEditView();
 			// The save manager needs the draw manager from the canvas edit delegate, which
 			// InitEditView sets just above, so these two calls must stay in this order.
-			saveManager = new SaveAlertManager(this, SaveType.Embroidery,
+			saveManager = new SaveAlertManager(this, SaveType.fcmx,
 				ViewModel.GetCanvasEditDelegate()!.Document!.DrawManager,
-				isNewEmbroidery: ViewModel.CurrentEditData.From == EditorFrom.Convert,
+				isNewEmbroidery: ViewModel.CurrentEditData.From == EditorFrom.New,
 				thumbnailPath: ViewModel.CurrentEditData.ThumbnailPath);
 
 			// The history listener is added here and removed in OnDestroy; adding it before the
@@ -733,6 +731,7 @@ namespace TelmeVo.android.Views
 			// Held weakly so the screen view model does not keep the canvas view model alive after
 			// the view is gone.
 			ViewModel.EditDelegate = new WeakReference<ICanvasEditDelegate>(scrollView.EditableView.ViewModel);
+			settingFragment!.ViewModel.EditDelegate = ViewModel.EditDelegate;
 			scrollView.TouchChanged = (ret) => { ViewModel.TouchChanged = ret; };
 		}
 

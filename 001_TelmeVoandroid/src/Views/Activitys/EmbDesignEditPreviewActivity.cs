@@ -241,19 +241,19 @@ namespace TelmeVo.android.Views.Activitys
                             {
                                 // Statuses not listed here, including any idle value, show
                                 // nothing.
-                                case TransferErrorCode.Success:
+                                case TransferErrorCode.None:
                                     Toast.MakeText(this, I18N.MachineTransferSuccessMessage, ToastLength.Long)?.Show();
                                     break;
-                                case TransferErrorCode.ErrorFileSizeOver:
+                                case TransferErrorCode.EmbFileSizeTooLarge:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorFileSizeOverRemainSpacing);
                                     break;
-                                case TransferErrorCode.ErrorOutOfService:
+                                case TransferErrorCode.ErrorMachineTransfer:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorMachineTransfer);
                                     break;
-                                case TransferErrorCode.ErrorSocket:
+                                case TransferErrorCode.SendFail:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorMachineTransfer);
                                     break;
-                                case TransferErrorCode.ErrorConnectMachine:
+                                case TransferErrorCode.ConnectFail:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorConnectMachine);
                                     break;
                                 default:

@@ -85,13 +85,13 @@ public class StitchSimulatorActivity : BaseAppCompatActivity<StitchSimulatorView
         PatternResource = null;
 
         render = new VideoMaker(ViewModel.VideoMaxHeight, ViewModel.VideoMaxWidth, ViewModel.MaxFrameCount, ViewModel.OutVideoFilePath, VideoMargin,
-            ViewModel.CreateVideoToken.Token, GetFrames, progressFunc: (progress, createMp4Complete) =>
+            ViewModel.CreateVideoToken.Token, GetFrames, updateProgress: (progress, createMp4Complete) =>
             {
                 if (createMp4Complete != null)
                 {
-                    // Once the status is Failed it stays Failed; a later completion report cannot
+                    // Once the status is Error it stays Error; a later completion report cannot
                     // overwrite it.
-                    if (ViewModel.CreateMP4Status != CreateMP4Status.Failed)
+                    if (ViewModel.CreateMP4Status != CreateMP4Status.Error)
                     {
                         ViewModel.CreateMP4Status = createMp4Complete;
                     }
@@ -113,7 +113,7 @@ public class StitchSimulatorActivity : BaseAppCompatActivity<StitchSimulatorView
         InitView();
         // Status is set to Processing before CreateMp4 so any completion callback sees the right
         // starting state.
-        ViewModel.CreateMP4Status = CreateMP4Status.Processing;
+        ViewModel.CreateMP4Status = CreateMP4Status.Creating;
         render.CreateMp4();
 
         // Requests a redraw roughly every 50 ms while playing, since the surface only renders when

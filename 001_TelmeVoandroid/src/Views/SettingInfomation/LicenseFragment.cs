@@ -1,6 +1,5 @@
 using AndroidX.Fragment.App;
 using TelmeVo.android.Views.Base;
-using TelmeVo.android.Views.Widget.NameInput;
 
 using TelmeVo.Core;
 using TelmeVo.Core.ViewModels.SettingInfomation;

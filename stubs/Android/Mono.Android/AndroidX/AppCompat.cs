@@ -189,13 +189,14 @@ namespace AndroidX.AppCompat.Widget
         public event EventHandler<MenuItemClickEventArgs>? MenuItemClick;
         public event EventHandler<NavigationClickEventArgs>? NavigationClick
         {
-            add { navigationClick += value; EnsureNavigationButton(); }
+            add { navigationClick += value; navigationListener = null; EnsureNavigationButton(); }
             remove => navigationClick -= value;
         }
         event EventHandler<NavigationClickEventArgs>? navigationClick;
 
         public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, menu);
-        public void SetNavigationOnClickListener(View.IOnClickListener? listener) { navigationListener = listener; EnsureNavigationButton(); }
+        // one navigation listener at a time, as on the device: the listener and the event replace each other
+        public void SetNavigationOnClickListener(View.IOnClickListener? listener) { navigationListener = listener; navigationClick = null; EnsureNavigationButton(); }
         public void SetNavigationIcon(int resId) => EnsureNavigationButton().SetImageResource(resId);
 
         ImageButton EnsureNavigationButton()

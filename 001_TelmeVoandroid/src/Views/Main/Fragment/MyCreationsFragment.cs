@@ -22,11 +22,8 @@ using AndroidX.Core.Content;
 using Android.Graphics;
 using System.ComponentModel;
 using Microsoft.Maui.ApplicationModel;
-using MobileEmb.Mvvm;
-using MobileEmb.SDK.PatInfo;
 using MobileEmb;
 
-using static MobileEmb.SDK.EmbMachineMessage;
 using static TelmeVo.Core.ViewModels.MyCreationsViewModel;
 
 namespace TelmeVo.android.Views.Main.Fragment
@@ -254,7 +251,7 @@ namespace TelmeVo.android.Views.Main.Fragment
 			// 试编织
 			EditDataParameter embPara = new EditDataParameter
 			{
-				From = EditorFrom.Null,
+				From = EditorFrom.New,
 				CustomSize = ViewModel.EmbDrawGuidanceSize
 			};
 			var drawIntent = new Intent(Context, typeof(EmbroideryDrawActivity));
@@ -351,7 +348,7 @@ namespace TelmeVo.android.Views.Main.Fragment
 				// selection bar added to the same root.
 				int mainNavheight = ViewModel.EditMode == Mode.Normal? Resource.Dimension.layout_my_creation_bottom_nav_elevation_low:
 					Resource.Dimension.layout_my_creation_bottom_nav_elevation_high;
-				mainRootLayout.FindViewById<BottomNavigationView>(Resource.Id.emballishment_bottom_navigation)!.Elevation= (int)AppGlobal.DimensionPixelSize(Context!, mainNavheight);
+				mainRootLayout.FindViewById<BottomNavigationView>(Resource.Id.main_nav)!.Elevation= (int)AppGlobal.DimensionPixelSize(Context!, mainNavheight);
 			}
 			// Bar hidden when nothing can be selected; delete stays disabled until at least one
 			// item is selected.

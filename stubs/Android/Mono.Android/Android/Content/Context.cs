@@ -6,6 +6,7 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string WifiService = "wifi";
+        public const string InputMethodService = "input_method";
 
         static XElement? manifest;
 
@@ -30,6 +31,7 @@ namespace Android.Content
         public virtual Java.Lang.Object? GetSystemService(string name) => name switch
         {
             WifiService => Android.Net.Wifi.WifiManager.Shared,
+            InputMethodService => Android.Views.InputMethods.InputMethodManager.Shared,
             _ => null,
         };
 

@@ -39,6 +39,7 @@ namespace Android.Content
         public Intent PutExtra(string? name, float value) { Extras.PutFloat(name, value); return this; }
         public Intent PutExtra(string? name, bool value) { Extras.PutBoolean(name, value); return this; }
         public Intent PutExtra(string? name, IParcelable? value) { Extras.PutParcelable(name, value); return this; }
+        public Intent PutExtras(Bundle extras) { Extras.PutAll(extras); return this; }
         public string? GetStringExtra(string? name) => Extras.GetString(name);
         public int GetIntExtra(string? name, int defaultValue) => Extras.GetInt(name, defaultValue);
         public float GetFloatExtra(string? name, float defaultValue) => Extras.GetFloat(name, defaultValue);

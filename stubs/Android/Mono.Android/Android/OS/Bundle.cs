@@ -7,6 +7,7 @@ namespace Android.OS
         public Bundle() { }
         public Bundle(Bundle? other) { if (other != null) foreach (var kv in other.values) values[kv.Key] = kv.Value; }
         public bool ContainsKey(string? key) => key != null && values.ContainsKey(key);
+        public void PutAll(Bundle bundle) { foreach (var kv in bundle.values) values[kv.Key] = kv.Value; }
         public void PutString(string? key, string? value) => values[key!] = value;
         public void PutInt(string? key, int value) => values[key!] = value;
         public void PutLong(string? key, long value) => values[key!] = value;

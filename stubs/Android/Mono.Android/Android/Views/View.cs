@@ -52,6 +52,7 @@ namespace Android.Views
         public Android.Content.Res.Resources Resources => Context.Resources;
         public IViewParent? Parent { get; internal set; }
         public bool IsAttachedToWindow { get; private set; }
+        public Android.OS.IBinder? WindowToken => null;
 
         public virtual ViewStates Visibility
         {

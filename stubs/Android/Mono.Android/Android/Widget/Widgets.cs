@@ -295,6 +295,27 @@ namespace Android.Widget
         public void Cancel() { }
     }
 
+    /// <summary>A list adapter over a cursor's rows: NewView makes a row's view, BindView fills it from the row.</summary>
+    public abstract class CursorAdapter : Java.Lang.Object
+    {
+        protected CursorAdapter(Context context, Android.Database.ICursor? c, bool autoRequery) { Cursor = c; }
+
+        public virtual Android.Database.ICursor? Cursor { get; private set; }
+        public virtual int Count => Cursor?.Count ?? 0;
+        public virtual Android.Database.ICursor? SwapCursor(Android.Database.ICursor? newCursor) { var old = Cursor; Cursor = newCursor; return old; }
+
+        public virtual View GetView(int position, View? convertView, ViewGroup parent)
+        {
+            Cursor!.MoveToPosition(position);
+            var view = convertView ?? NewView(parent.Context, Cursor, parent);
+            BindView(view, parent.Context, Cursor);
+            return view;
+        }
+
+        public abstract View NewView(Context context, Android.Database.ICursor cursor, ViewGroup parent);
+        public abstract void BindView(View view, Context context, Android.Database.ICursor cursor);
+    }
+
     public abstract class AdapterView : ViewGroup
     {
         protected AdapterView(Context context) : base(context) { }
