@@ -11,7 +11,7 @@ public class LayoutTests
 {
     public LayoutTests() => CoreSetup.Ensure();
 
-    [Fact(Skip = "LayoutDelegate reads AppInfo.VersionString, the android:versionName that 001's AndroidManifest.xml does not carry yet")]
+    [Fact]
     public void LayoutDelegateLoadsThePesxReportsStitchesAndThreadsAndPaintsIt()
     {
         var (_, pesx) = EmbroideryUtil.CreatePesx(EmbroideryTests.Drawing(), HOOP_SIZE.W100_H100);

@@ -45,7 +45,7 @@ namespace TelmeVo.android.ServicesProvider
         /// </summary>
         /// <param name="stream">图片流</param>
         /// <param name="maxSize">图片最大尺寸</param>
-        public (byte[], int, int) CompressImage(Stream stream, int maxSize = 960)
+        public (byte[] bytes, int width, int height) CompressImage(Stream stream, int maxSize = 960)
         {
             // The EXIF orientation is read first because the pixel decode below drops it; the
             // stream must be seekable for the rewinds.
@@ -134,7 +134,7 @@ namespace TelmeVo.android.ServicesProvider
         /// 处理图片 压缩图片
         /// </summary>
         /// <param name="stream">图片流</param> 
-        public (byte[], int, int, bool) DecodeImage(Stream stream,Extension extension, bool checkModifyImageSize = false)
+        public (byte[] bytes, int width, int height, bool isOverSize) DecodeImage(Stream stream,Extension extension, bool checkModifyImageSize = false)
         {
             // BMP and PNG keep a lossless PNG encoding; every other extension becomes JPEG.
             Bitmap.CompressFormat  format = extension == Extension.BMP || extension == Extension.PNG ? Bitmap.CompressFormat.Png : Bitmap.CompressFormat.Jpeg;
@@ -169,7 +169,7 @@ namespace TelmeVo.android.ServicesProvider
                                 return (null, 0, 0, true);
                             }
                             var result = CompressImageOverSize(memoryStream.ToArray(), resultBitmap.Width, resultBitmap.Height, 20);
-                            return (result.Item1, result.Item2, result.Item3, false);
+                            return (result.bytes, result.width, result.height, false);
                         }
 
                     }
@@ -236,7 +236,7 @@ namespace TelmeVo.android.ServicesProvider
         /// Recursive shrink: each pass scales both sides by the byte ratio and re-encodes as JPEG
         /// until the data fits.
         /// </summary>
-        public (byte[], int, int) CompressImageOverSize(byte[] bytes, int width, int height, int maxSize = 20)
+        public (byte[] bytes, int width, int height) CompressImageOverSize(byte[] bytes, int width, int height, int maxSize = 20)
         {
             try
             {
@@ -276,7 +276,7 @@ namespace TelmeVo.android.ServicesProvider
         /// </summary>
         public object CompressImageOverSize(object obj, int maxSize = 20)
         {
-            return obj is byte[] bytes ? CompressImageOverSize(bytes, 0, 0, maxSize).Item1 : obj;
+            return obj is byte[] bytes ? CompressImageOverSize(bytes, 0, 0, maxSize).bytes : obj;
         }
 
         /// <summary>

@@ -260,7 +260,7 @@ namespace TelmeVo.android.Utils
                     // 釋放編碼器
                     FinishEncoding();
                     if (!cancelToken.IsCancellationRequested)
-                        updateProgress?.Invoke(playCount, CreateMP4Status.Success);
+                        updateProgress?.Invoke(playCount, CreateMP4Status.Done);
                 }
             });
         }

@@ -130,7 +130,7 @@ public class EditSaveDialog : AppCompatDialogFragment
         public void OnTextChanged(ICharSequence? s, int start, int before, int count)
         {
             var contain = s.ToString();
-            if(contain.Length > 0 && !SaveUtilExtension.CheckFileName(contain))
+            if(contain.Length > 0 && !contain.CheckFileName())
             {
                 var str = s.ToString();
                 var regax = new Regex("[\\\\/:*?\"<>¥￥|]");

@@ -650,9 +650,9 @@ namespace TelmeVo.android.Views
 			InitEditView();
 			// The save manager needs the draw manager from the canvas edit delegate, which
 			// InitEditView sets just above, so these two calls must stay in this order.
-			saveManager = new SaveAlertManager(this, SaveType.fcmx,
+			saveManager = new SaveAlertManager(this, SaveType.Embroidery,
 				ViewModel.GetCanvasEditDelegate()!.Document!.DrawManager,
-				isNewEmbroidery: ViewModel.CurrentEditData.From == EditorFrom.New,
+				isNewEmbroidery: ViewModel.CurrentEditData.From == EditorFrom.Convert,
 				thumbnailPath: ViewModel.CurrentEditData.ThumbnailPath);
 
 			// The history listener is added here and removed in OnDestroy; adding it before the

@@ -241,19 +241,19 @@ namespace TelmeVo.android.Views.Activitys
                             {
                                 // Statuses not listed here, including any idle value, show
                                 // nothing.
-                                case TransferErrorCode.None:
+                                case TransferErrorCode.Success:
                                     Toast.MakeText(this, I18N.MachineTransferSuccessMessage, ToastLength.Long)?.Show();
                                     break;
-                                case TransferErrorCode.EmbFileSizeTooLarge:
+                                case TransferErrorCode.ErrorFileSizeOver:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorFileSizeOverRemainSpacing);
                                     break;
-                                case TransferErrorCode.ErrorMachineTransfer:
+                                case TransferErrorCode.ErrorOutOfService:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorMachineTransfer);
                                     break;
-                                case TransferErrorCode.SendFail:
+                                case TransferErrorCode.ErrorSocket:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorMachineTransfer);
                                     break;
-                                case TransferErrorCode.ConnectFail:
+                                case TransferErrorCode.ErrorConnectMachine:
                                     DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorConnectMachine);
                                     break;
                                 default:

@@ -89,9 +89,9 @@ public class StitchSimulatorActivity : BaseAppCompatActivity<StitchSimulatorView
             {
                 if (createMp4Complete != null)
                 {
-                    // Once the status is Error it stays Error; a later completion report cannot
+                    // Once the status is Failed it stays Failed; a later completion report cannot
                     // overwrite it.
-                    if (ViewModel.CreateMP4Status != CreateMP4Status.Error)
+                    if (ViewModel.CreateMP4Status != CreateMP4Status.Failed)
                     {
                         ViewModel.CreateMP4Status = createMp4Complete;
                     }
@@ -113,7 +113,7 @@ public class StitchSimulatorActivity : BaseAppCompatActivity<StitchSimulatorView
         InitView();
         // Status is set to Processing before CreateMp4 so any completion callback sees the right
         // starting state.
-        ViewModel.CreateMP4Status = CreateMP4Status.Creating;
+        ViewModel.CreateMP4Status = CreateMP4Status.Processing;
         render.CreateMp4();
 
         // Requests a redraw roughly every 50 ms while playing, since the surface only renders when

@@ -107,5 +107,5 @@ public enum EditorFrom
     Saved = 1,
     AutoSaved = 2,
     Null = New,
-    Convert = 3
+    Convert = New
 }

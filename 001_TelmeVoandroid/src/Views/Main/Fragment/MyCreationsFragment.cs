@@ -251,7 +251,7 @@ namespace TelmeVo.android.Views.Main.Fragment
 			// 试编织
 			EditDataParameter embPara = new EditDataParameter
 			{
-				From = EditorFrom.New,
+				From = EditorFrom.Null,
 				CustomSize = ViewModel.EmbDrawGuidanceSize
 			};
 			var drawIntent = new Intent(Context, typeof(EmbroideryDrawActivity));
