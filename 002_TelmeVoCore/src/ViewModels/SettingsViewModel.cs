@@ -1,0 +1,9 @@
+using TelmeVo.Core.Models.Utils;
+
+namespace TelmeVo.Core.ViewModels
+{
+    public class SettingsViewModel : BaseViewModel
+    {
+        public string AppSupport => AppWebUrl.SettingSupport;
+    }
+}
