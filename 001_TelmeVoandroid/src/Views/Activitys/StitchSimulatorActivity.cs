@@ -30,8 +30,8 @@ public class StitchSimulatorActivity : BaseAppCompatActivity<StitchSimulatorView
     public const string EmbNameKey = "EmbNameKey";
 
     /// <summary>
-    /// Margin in pixels passed to VideoMaker; separate from the 40 pixel layout margin used when
-    /// sizing the surface.
+    /// Passed to VideoMaker as its frame rate: 20 frames a second, the 50 ms pace of the playback
+    /// loop in OnCreate (not a margin, despite the name).
     /// </summary>
     private const int VideoMargin = 20;
 
