@@ -376,6 +376,10 @@ public class CanvasDocument : IDisposable
             // The current design is replaced before import, so the SVG is never merged into
             // existing content.
             this.DrawManager.CreateNew("");
+            // The canvas takes the design's saved size, the SVG's width and height (a free size, as new designs have).
+            var root = System.Xml.Linq.XElement.Parse(svg);
+            this.DrawManager.SetCanvasType(CanvasMatType.FreeSize, ScanCanvas.Figure.Svg.DataTypes.SvgUnitConverter.ConvertFrom((string)root.Attribute("width")).ToSC(),
+                ScanCanvas.Figure.Svg.DataTypes.SvgUnitConverter.ConvertFrom((string)root.Attribute("height")).ToSC(), UnitConverter.Unit.SC);
 
             var result = this.LoadFromSVGFileData(this.DrawManager, svg);
             this.DrawManager.ClearSelection();

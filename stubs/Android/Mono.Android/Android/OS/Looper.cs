@@ -15,6 +15,9 @@ namespace Android.OS
 
         public bool IsCurrentThread => Thread == System.Threading.Thread.CurrentThread;
 
+        /// <summary>Stand-in: how many messages the loop has run (the device watches it to see the loop come to rest).</summary>
+        public long Dispatched { get; private set; }
+
         public static Looper? MyLooper() => MainLooper.IsCurrentThread ? MainLooper : null;
 
         /// <summary>Makes the calling thread the main thread (the stand-in allows doing it again, e.g. per test).</summary>
@@ -83,6 +86,7 @@ namespace Android.OS
                     }
                 }
                 next();
+                Dispatched++;
             }
         }
     }

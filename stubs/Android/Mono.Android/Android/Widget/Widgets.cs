@@ -267,8 +267,20 @@ namespace Android.Widget
         public SeekBar(Context context, IAttributeSet? attrs) : base(context, attrs) { }
         public SeekBar(Context context, IAttributeSet? attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
+        bool fromUser;
+
         public event EventHandler<ProgressChangedEventArgs>? ProgressChanged;
-        internal override void OnProgressRefresh(int value) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, false));
+        internal override void OnProgressRefresh(int value) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
+
+        /// <summary>A finger on the bar puts the thumb where it touches: the user's change (FromUser).</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled) return false;
+            fromUser = true;
+            try { SetProgress(Min + (int)Math.Round(Math.Clamp(e.GetX() / Math.Max(1, Width), 0, 1) * (Max - Min)), false); }
+            finally { fromUser = false; }
+            return true;
+        }
 
         public class ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) : EventArgs
         {
