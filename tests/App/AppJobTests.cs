@@ -90,13 +90,21 @@ public class AppJobTests
     }
 
     [Fact]
-    public void Job4_NewDesignOpensTheEditorOnAnEmptyCanvas()
+    public void Job4_NewDesignOpensTheEditorOnAnEmptyCanvasUntilMyCreationsHoldsTwentyDesigns()
     {
         using var device = new DeviceRun();
-        var output = device.Run($"tap agree_eula_button\ntap layout_my_creation_create\npng editable_view {device.File("new.png")}\n");
-
+        var output = device.Run(AcceptAndSaveAFlower.Replace("tap layout_my_creation_create\n", $"tap layout_my_creation_create\npng editable_view {device.File("new.png")}\n"));
         Assert.Contains("> tap layout_my_creation_create\n= activity EmbroideryDrawActivity", output);
-        using var bitmap = SKBitmap.Decode(device.File("new.png"));
-        Assert.Equal(SKColors.White, bitmap.GetPixel(450, 1050));
+        using (var bitmap = SKBitmap.Decode(device.File("new.png")))
+            Assert.Equal(SKColors.White, bitmap.GetPixel(450, 1050));
+
+        var saved = Directory.GetDirectories(Path.Combine(device.Data, "files", "MyCreations")).Single();
+        for (var i = 1; i < 20; i++)
+        {
+            var copy = Directory.CreateDirectory($"{saved}{i}").FullName;
+            foreach (var file in Directory.GetFiles(saved)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+        }
+        Assert.EndsWith("> tap layout_my_creation_create\n> toasts\ntoast: \"The maximum number of files is reached. Delete some files first.\"\n",
+            device.Run("tap layout_my_creation_create\ntoasts\n"));
     }
 }
