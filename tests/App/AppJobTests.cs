@@ -69,10 +69,15 @@ public class AppJobTests
     }
 
     [Fact]
-    public void Job3_SelectingAllAndConfirmingTheDeleteEmptiesMyCreations()
+    public void Job3_SelectingADesignCountsItBackLeavesSelectModeAndSelectingAllAndConfirmingTheDeleteEmptiesMyCreations()
     {
         using var device = new DeviceRun();
         var output = device.Run(AcceptAndSaveAFlower + """
+            menu my_creation_title_edit
+            choose layout_my_creation_recycler Flower
+            screen
+            back
+            screen
             menu my_creation_title_edit
             tap layout_my_creation_dicison
             screen
@@ -83,6 +88,8 @@ public class AppJobTests
 
             """);
 
+        Assert.Contains("layout_my_creation_apply_text TextView \"1 files\"\n    layout_my_creation_apply_del AppCompatImageButton\n> back", output);
+        Assert.Contains("\"New\"\n  main_nav BottomNavigationView menu nav_my_creations(My Creations)*,nav_setting(Settings)\n> menu my_creation_title_edit", output);
         Assert.Contains("layout_my_creation_apply_text TextView \"1 files\"", output);
         Assert.Contains("android:message TextView \"Delete the selected files?\"", output);
         Assert.EndsWith("messageText TextView \"No designs yet\"\n        layout_my_creation_create ExtendedFloatingActionButton \"New\"\n  main_nav BottomNavigationView menu nav_my_creations(My Creations)*,nav_setting(Settings)\n", output);

@@ -63,6 +63,8 @@ static class Program
             Environment.SetEnvironmentVariable("EMB_SEARCH_ADDRESS", machine.Address.ToString());
             Out.WriteLine($"machine: \"{options.GetValueOrDefault("machine", "Machine")}\" at {machine.Address}");
         }
+        // none: the search goes to a loopback address where no machine answers, never to a broadcast address
+        else Environment.SetEnvironmentVariable("EMB_SEARCH_ADDRESS", "127.0.0.1");
         receiver = UsageLog.UsageLogReceiver.Start(0, options.GetValueOrDefault("usage-folder"));
         Environment.SetEnvironmentVariable("USAGE_LOG_URL", receiver.Url);
         Out.WriteLine($"usage-log receiver: {receiver.Url}");

@@ -6,7 +6,7 @@ namespace TelmeVo.android.Views.Base;
 
 /// <summary>
 /// A fragment with its own view model, created with the fragment so callers can set it up before the
-/// fragment is added. The layout's toolbar (id toolbar) becomes AppToolbar, and its navigation button
+/// fragment is added. The layout's toolbar (id toolbar) becomes AppToolbar, titled by the view model's ViewTitle; its navigation button
 /// calls NavigationClick.
 /// </summary>
 public class BaseFragment<TViewModel> : AndroidX.Fragment.App.Fragment, IBaseView<TViewModel>
@@ -48,6 +48,8 @@ public class BaseFragment<TViewModel> : AndroidX.Fragment.App.Fragment, IBaseVie
     {
         base.OnViewCreated(view, savedInstanceState);
         AppToolbar = view.FindViewById<Toolbar>(Resource.Id.toolbar);
+        if (AppToolbar != null && ViewModel.ViewTitle.Length > 0)
+            AppToolbar.Title = ViewModel.ViewTitle;
         ViewModel.OnCreateView();
     }
 

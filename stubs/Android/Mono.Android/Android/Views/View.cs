@@ -29,6 +29,7 @@ namespace Android.Views
             Id = attrs.GetAttributeResourceValue(XmlAttributeSet.AndroidNs, "id", NoId);
             visibility = attrs.GetAttributeValue(XmlAttributeSet.AndroidNs, "visibility") switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible };
             Enabled = attrs.GetAttributeBooleanValue(XmlAttributeSet.AndroidNs, "enabled", true);
+            Clickable = attrs.GetAttributeBooleanValue(XmlAttributeSet.AndroidNs, "clickable", false);
             layoutParams = new ViewGroup.LayoutParams(Dimension(attrs, "layout_width"), Dimension(attrs, "layout_height"));
         }
         protected View(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { Context = Android.App.Application.Context; }

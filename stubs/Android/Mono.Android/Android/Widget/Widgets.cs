@@ -157,8 +157,8 @@ namespace Android.Widget
     public class Button : TextView
     {
         public Button(Context context) : base(context) { Clickable = true; }
-        public Button(Context context, IAttributeSet? attrs) : base(context, attrs) { Clickable = true; }
-        public Button(Context context, IAttributeSet? attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+        public Button(Context context, IAttributeSet? attrs) : base(context, attrs) { Clickable = attrs?.GetAttributeBooleanValue(XmlAttributeSet.AndroidNs, "clickable", true) ?? true; }
+        public Button(Context context, IAttributeSet? attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = attrs?.GetAttributeBooleanValue(XmlAttributeSet.AndroidNs, "clickable", true) ?? true; }
     }
 
     public class CompoundButton : Button
