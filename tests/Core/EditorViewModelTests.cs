@@ -82,10 +82,11 @@ public class EditorViewModelTests
     }
 
     [Fact]
-    public void SimulatorGetsTheEditorsFramesAndKeepsItsVideoInAFolderOfItsOwn()
+    public async Task SimulatorGetsTheEditorsStitchingAsFramesAndKeepsItsVideoInAFolderOfItsOwn()
     {
         var (editor, canvas) = NewEditor(Guid.NewGuid().ToString("N"));
         FreeEditViewCoreTests.Touch(canvas, (100, 400), (900, 400), (900, 900));
+        Assert.True((await editor.CreatePesx()).Item1); // Finish makes the PESX, the frames draw its stitches
         StitchSimulatorViewModel.GetFrames = editor.GetFrames; // as 001's editor hands it on
         var vm = new StitchSimulatorViewModel();
 

@@ -1,6 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
+using ScanCanvas;
+using ScanCanvas.Figure.Svg.DataTypes;
+using ScanCanvas.Geometry;
 using TelmeVo.Core.Models;
 using TelmeVo.Core.Models.DataBase;
 using TelmeVo.Core.Models.Utils;
@@ -99,7 +103,12 @@ namespace TelmeVo.Core.ViewModels
                 {
                     try
                     {
-                        var layout = new LayoutDelegate(ScanCanvasUtil.CreatePreviewManager(false, false, false), pesx);
+                        // the artboard is the PESX's own size: the hoop the stitches were made for
+                        var manager = ScanCanvasUtil.CreatePreviewManager(false, false, false);
+                        var svg = XDocument.Parse(pesx).Root;
+                        manager.SetCanvasType(CanvasMatType.FreeSize, SvgUnitConverter.ConvertFrom(svg.Attribute("width")?.Value).ToSC(),
+                            SvgUnitConverter.ConvertFrom(svg.Attribute("height")?.Value).ToSC(), UnitConverter.Unit.SC);
+                        var layout = new LayoutDelegate(manager, pesx);
                         layout.SetTransferPesx(pesx);
                         LayoutDelegate = layout;
                         ok = true;

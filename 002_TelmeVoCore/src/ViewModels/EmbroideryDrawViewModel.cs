@@ -354,8 +354,18 @@ namespace TelmeVo.Core.ViewModels
         {
             var manager = Document?.DrawManager;
             var hoop = HoopSize;
-            return Task.Run<(bool, string)>(() => manager == null ? (false, null) : EmbroideryUtil.CreatePesx(manager, hoop));
+            return Task.Run<(bool, string)>(() =>
+            {
+                var result = manager == null ? (false, null) : EmbroideryUtil.CreatePesx(manager, hoop);
+                stitches = result.pesx;
+                return result;
+            });
         }
+
+        /// <summary>
+        /// The PESX CreatePesx made last: the stitching GetFrames draws.
+        /// </summary>
+        private string stitches;
 
         /// <summary>
         /// The stitches as DST (base64), fitted as CreatePesx fits them and left as they were.
@@ -378,12 +388,14 @@ namespace TelmeVo.Core.ViewModels
         }
 
         /// <summary>
-        /// The drawing's stitching as frames (JPEG) at most maxW x maxH px and maxFrames in number,
-        /// with the whole drawing as the first frame.
+        /// The drawing's stitching (the PESX, in its thread colours, on the canvas) as frames (JPEG)
+        /// at most maxW x maxH px and maxFrames in number, with the whole stitching as the first frame.
         /// </summary>
         public (int width, int height, int actualFrameCount, byte[] firstFrame, IEnumerable<byte[]> frames) GetFrames(int maxW, int maxH, int maxFrames)
         {
-            var manager = Document.DrawManager;
+            var manager = ScanCanvasUtil.CreateManager(false, false, false);
+            manager.SetCanvasType(CanvasMatType.FreeSize, CanvasSize.CanvasRect.Width, CanvasSize.CanvasRect.Height, UnitConverter.Unit.MM);
+            new LayoutDelegate(manager, stitches).Dispose(); // loads the stitches into the manager
             var area = manager.CanvasManager.CanvasArea;
             var scale = (float)Math.Min(maxW / area.Width, maxH / area.Height);
             var step = Math.Max(1, (int)Math.Ceiling(AnimationCreator.GetFrameCount(manager, 1).Count() / (double)Math.Max(maxFrames, 1)));

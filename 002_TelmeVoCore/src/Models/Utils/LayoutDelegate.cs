@@ -110,6 +110,15 @@ namespace TelmeVo.Core.Models.Utils
                 // GetAllThread later counts each one as a thread.
                 item.LineProp.CutDraw = LineProperty.CutDrawType.ChangeColor;
                 item.LineProp.LineSewType = LineProperty.SewType.Run;
+                // A path with no stroke (the stitch engine gave its thread code only) is drawn as
+                // that thread: the palette colour of its x-bilemb-threadcode, with no fill.
+                var code = System.Text.RegularExpressions.Regex.Match(item.AdditionalInformation ?? "", "x-bilemb-threadcode=\"(\\d+)\"");
+                var thread = BrotherColor.Colors.FirstOrDefault(c => code.Success && c.ColorCode == $"{int.Parse(code.Groups[1].Value):000}");
+                if (item.StrokeColor == 0 && thread.ColorCode != null)
+                {
+                    item.StrokeColor = thread.RGB.ToLong();
+                    item.FillColor = 0;
+                }
                 if (loadWithCenter)
                 {
                     item.MoveBy(StartXForDrawing, StartYForDrawing, UnitConverter.Unit.Cm);
