@@ -26,6 +26,7 @@ static class Program
     static int pace = 600;
     static long lastAction;
     static UsageLog.UsageLogReceiver? receiver;
+    static Machine.EmbroideryMachine? machine;
 
     public static int Main(string[] args)
     {
@@ -55,7 +56,6 @@ static class Program
         Out.WriteLine($"device: data {Device.DataRoot}, gallery {Device.GalleryFolder}");
 
         // the machine on the network and the usage-log server, for this run; the app's two settings point at them
-        Machine.EmbroideryMachine? machine = null;
         if (!options.ContainsKey("no-machine"))
         {
             machine = Machine.EmbroideryMachine.Start(options.GetValueOrDefault("machine", "Machine"), options.GetValueOrDefault("machine-mac", "02005E000001"),
@@ -221,8 +221,13 @@ static class Program
                     Looper.MainLooper.RunUntil(() => false, TimeSpan.FromMilliseconds(50));
                 foreach (var u in receiver!.Uploads) Out.WriteLine($"upload: {u.Body}");
                 break;
+            case "machine" when w.Count == 2 && w[1] == "off":
+                // the machine leaves the network (switched off): no more answers to searches or uploads
+                machine?.Stop();
+                machine = null;
+                break;
             default:
-                throw new UserError("unknown command (see README: tap, nav, type, choose, tab, menu, seek, answer, down, move, up, stroke, back, wait, screen, toasts, intents, png, uploads, quit)");
+                throw new UserError("unknown command (see README: tap, nav, type, choose, tab, menu, seek, answer, down, move, up, stroke, back, wait, screen, toasts, intents, png, uploads, machine off, quit)");
         }
     }
 
