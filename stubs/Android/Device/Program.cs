@@ -59,7 +59,8 @@ static class Program
         if (!options.ContainsKey("no-machine"))
         {
             machine = Machine.EmbroideryMachine.Start(options.GetValueOrDefault("machine", "Machine"), options.GetValueOrDefault("machine-mac", "02005E000001"),
-                int.Parse(options.GetValueOrDefault("machine-total", "1048576")), int.Parse(options.GetValueOrDefault("machine-free", "1048576")), Folder("machine-folder"));
+                int.Parse(options.GetValueOrDefault("machine-total", "1048576")), int.Parse(options.GetValueOrDefault("machine-free", "1048576")), Folder("machine-folder"),
+                options.TryGetValue("machine-address", out var address) ? System.Net.IPAddress.Parse(address) : null);
             Environment.SetEnvironmentVariable("EMB_SEARCH_ADDRESS", machine.Address.ToString());
             Out.WriteLine($"machine: \"{options.GetValueOrDefault("machine", "Machine")}\" at {machine.Address}");
         }
