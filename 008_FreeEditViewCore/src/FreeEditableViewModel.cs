@@ -454,7 +454,7 @@ namespace FreeEditView.Core
                         paint.PathEffect = SKPathEffect.CreateDash(new float[] { (float)ConvertPXToSC(10), (float)ConvertPXToSC(10) }, 0);
                     }
 
-                    canvas.DrawPoints(SKPointMode.Lines,points , paint);
+                    canvas.DrawPoints(SKPointMode.Polygon,points , paint);
                 }
             }
             canvas.ResetMatrix();
@@ -878,6 +878,7 @@ namespace FreeEditView.Core
             DoublePoint pos = ConvertPositionToSC(x, y);
             Document.DraggingToSelect(pos, TouchStatus.Up);
             Document.DrawManager.SelectionManager.SelectionState = Document.DrawManager.SelectionManager.SelectionState;
+            SelectionDidChange();
             return true;
         }
 
@@ -890,7 +891,23 @@ namespace FreeEditView.Core
                 Document.DraggingToSelect(pos, TouchStatus.Down);
                 Document.DraggingToSelect(pos, TouchStatus.Up);
                 Document.DrawManager.SelectionManager.SelectionState = Document.DrawManager.SelectionManager.SelectionState;
+                SelectionDidChange();
             }
+        }
+
+        /// <summary>
+        /// A selection made by a tap or drag puts the canvas in ObjectEdit, and an emptied one back in
+        /// ObjectSelect; the screen follows through EditModeDidChangeByCore.
+        /// </summary>
+        private void SelectionDidChange()
+        {
+            var selected = Document.DrawManager.SelectionManager.SelectionState == SelectionState.Selected;
+            if (EditMode != (selected ? FreeEditMode.ObjectSelect : FreeEditMode.ObjectEdit))
+            {
+                return;
+            }
+            EditMode = selected ? FreeEditMode.ObjectEdit : FreeEditMode.ObjectSelect;
+            EditModeDidChangeByCore?.Invoke();
         }
 
         /// <summary>
@@ -918,7 +935,7 @@ namespace FreeEditView.Core
         {
             var points = new DoublePoint[] { rect.TopLeft, rect.TopRight, rect.BottomRight, rect.BottomLeft, rect.TopLeft }.Select(p => Util.ToSKPoint(p)).ToArray();
             canvas.DrawPoints(
-                SKPointMode.Lines,
+                SKPointMode.Polygon,
                 points,
                 new SKPaint()
                 {

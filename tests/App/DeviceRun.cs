@@ -12,11 +12,11 @@ public sealed class DeviceRun : IDisposable
 
     public string File(string name) => Path.Combine(_root, name);
 
-    /// <summary>Starts the app as the device does, plays the script and returns what the device printed; it must end well.</summary>
-    public string Run(string script)
+    /// <summary>Starts the app as the device does (with the device's options), plays the script and returns what the device printed; it must end well.</summary>
+    public string Run(string script, params string[] options)
     {
         var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Device.dll"), "--data", Data, "--gallery", File("gallery"), "--machine-folder", File("machine") })
+        foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Device.dll"), "--data", Data, "--gallery", File("gallery"), "--machine-folder", File("machine") }.Concat(options))
             start.ArgumentList.Add(arg);
         using var device = Process.Start(start)!;
         var (output, error) = (device.StandardOutput.ReadToEndAsync(), device.StandardError.ReadToEndAsync());

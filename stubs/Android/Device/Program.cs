@@ -52,6 +52,7 @@ static class Program
         Device.GalleryFolder = Folder("gallery");
         if (options.TryGetValue("pace", out var ms)) pace = int.Parse(ms);
         if (options.TryGetValue("camera", out var camera)) Device.CameraPhoto = Path.GetFullPath(camera);
+        foreach (var permission in options.GetValueOrDefault("deny", "").Split(',', StringSplitOptions.RemoveEmptyEntries)) Device.DeniedPermissions.Add(permission);
         Out.WriteLine($"device: data {Device.DataRoot}, gallery {Device.GalleryFolder}");
 
         // the machine on the network and the usage-log server, for this run; the app's two settings point at them
@@ -113,7 +114,7 @@ static class Program
         ShowTop();
     }
 
-    static readonly HashSet<string> UserActions = ["tap", "nav", "type", "choose", "tab", "menu", "seek", "answer", "down", "stroke", "back"];
+    static readonly HashSet<string> UserActions = ["tap", "nav", "type", "choose", "tab", "menu", "seek", "answer", "down", "stroke", "pinch", "back"];
 
     static void Run(List<string> w)
     {
@@ -187,8 +188,26 @@ static class Program
                 }
                 Touch(canvas, MotionEventActions.Up, x0, y0);
                 break;
+            case "pinch" when w.Count == 10:
+                // two fingers: the first down, the second down, both moved together in steps of at most 10 px, the second up, the first up
+                var pinched = Find(w[1], 0);
+                var at = w.Skip(2).Select(Float).ToArray();
+                int n = Math.Max(1, (int)Math.Ceiling(Enumerable.Range(0, 4).Max(i => Math.Abs(at[i + 4] - at[i])) / 10));
+                float[] Xs(int k) => [at[0] + (at[4] - at[0]) * k / n, at[2] + (at[6] - at[2]) * k / n];
+                float[] Ys(int k) => [at[1] + (at[5] - at[1]) * k / n, at[3] + (at[7] - at[3]) * k / n];
+                Touch(pinched, MotionEventActions.Down, at[0], at[1]);
+                Touch(pinched, MotionEventActions.Pointer2Down, Xs(0), Ys(0));
+                for (int k = 1; k <= n; k++) Touch(pinched, MotionEventActions.Move, Xs(k), Ys(k));
+                Touch(pinched, MotionEventActions.Pointer2Up, Xs(n), Ys(n));
+                Touch(pinched, MotionEventActions.Up, at[4], at[5]);
+                break;
             case "back" when w.Count == 1:
                 Device.PressBack();
+                break;
+            case "wait" when w.Count == 2 && !int.TryParse(w[1], out _):
+                // until a view with that name is shown on top (what the app loads in the background), at most 10 s
+                Looper.MainLooper.RunUntil(() => Shown(Device.Screen).Any(v => IdName(v) == w[1] || IdName(v) == "android:" + w[1] || v is TextView t && t.Text == w[1]), TimeSpan.FromSeconds(10));
+                Find(w[1], 0);
                 break;
             case "wait" when w.Count is 1 or 2:
                 if (w.Count == 2) Looper.MainLooper.RunUntil(() => false, TimeSpan.FromMilliseconds(Int(w[1])));
@@ -222,7 +241,7 @@ static class Program
                 foreach (var u in receiver!.Uploads) Out.WriteLine($"upload: {u.Body}");
                 break;
             default:
-                throw new UserError("unknown command (see README: tap, nav, type, choose, tab, menu, seek, answer, down, move, up, stroke, back, wait, screen, toasts, intents, png, uploads, quit)");
+                throw new UserError("unknown command (see README: tap, nav, type, choose, tab, menu, seek, answer, down, move, up, stroke, pinch, back, wait, screen, toasts, intents, png, uploads, quit)");
         }
     }
 
@@ -261,6 +280,12 @@ static class Program
         if (action == MotionEventActions.Down) downTime = eventTime = SystemClock.UptimeMillis();
         else eventTime += 16;
         view.DispatchTouchEvent(MotionEvent.Obtain(downTime, eventTime, action, x, y, 0));
+    }
+
+    static void Touch(View view, MotionEventActions action, float[] xs, float[] ys)
+    {
+        eventTime += 16;
+        view.DispatchTouchEvent(MotionEvent.Obtain(downTime, eventTime, action, xs, ys));
     }
 
     /// <summary>A toolbar's or navigation bar's menu item, by id name or title.</summary>

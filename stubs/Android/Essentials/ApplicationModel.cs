@@ -70,7 +70,13 @@ namespace Microsoft.Maui.ApplicationModel
                 => Task.FromResult(RequiredPermissions.Any(p => p.isRuntime && AndroidStandIn.Device.DeniedPermissions.Contains(p.androidPermission))
                     ? PermissionStatus.Denied : PermissionStatus.Granted);
 
-            public override Task<PermissionStatus> RequestAsync() => CheckStatusAsync();
+            /// <summary>A refused permission is asked for with the system's prompt.</summary>
+            public override async Task<PermissionStatus> RequestAsync()
+            {
+                var status = await CheckStatusAsync();
+                if (status == PermissionStatus.Denied) AndroidStandIn.Device.AskPermission();
+                return status;
+            }
         }
 
         public class StorageRead : BasePlatformPermission

@@ -33,7 +33,15 @@ namespace AndroidX.Fragment.App
         public Fragment? ParentFragment => Manager?.Parent;
         public FragmentManager? FragmentManager => Manager;
         public FragmentManager ParentFragmentManager => Manager ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not associated with a fragment manager.");
-        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(null, this);
+        /// <summary>Made on first use, at the fragment's present state, so children added later still come up.</summary>
+        public FragmentManager ChildFragmentManager
+        {
+            get
+            {
+                if (childManager == null) (childManager = new FragmentManager(null, this)).MoveToState(State);
+                return childManager;
+            }
+        }
         public Android.Content.Res.Resources Resources => RequireContext().Resources;
         public virtual LayoutInflater LayoutInflater => LayoutInflater.From(RequireContext());
 

@@ -32,6 +32,14 @@ namespace AndroidStandIn
         /// <summary>Android permission names the user refuses; every other one is granted.</summary>
         public static HashSet<string> DeniedPermissions { get; } = new();
 
+        /// <summary>The system's permission prompt, which the user answers: the top activity pauses under it and resumes after (on the main loop).</summary>
+        public static void AskPermission() => new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+        {
+            if (Activities.LastOrDefault() is not { LifeState: Activity.State.Resumed } top) return;
+            top.PerformPause();
+            top.PerformResume();
+        });
+
         /// <summary>The screen in pixels, and its density (pixels per dp).</summary>
         public static int ScreenWidth { get; set; } = 1080;
         public static int ScreenHeight { get; set; } = 2340;

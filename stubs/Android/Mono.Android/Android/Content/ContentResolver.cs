@@ -20,7 +20,8 @@ namespace Android.Content
             if (uri.Scheme == "file") return uri.Path;
             if (SharedFiles.TryGetValue(uri.ToString(), out var shared)) return shared;
             var id = Android.Content.ContentUris.ParseId(uri);
-            return id < 0 ? null : Rows().FirstOrDefault(r => (long)r["_id"]! == id)?["_data"] as string;
+            // every uri handed out has its id here, a picture just inserted (still empty) too
+            lock (ids) return id < 0 ? null : ids.FirstOrDefault(p => p.Value == id).Key;
         }
 
         public Stream? OpenInputStream(Android.Net.Uri uri) => FilePath(uri) is { } p && File.Exists(p) ? File.OpenRead(p) : throw new Java.IO.FileNotFoundException(uri.ToString());
