@@ -130,6 +130,10 @@ namespace ScanCanvas
         public void Rotate(double degrees)
         {
             var delta = degrees - Angle;
+            if (delta == 0)
+            {
+                return; // no turn, no step in the history
+            }
             var center = ObjFrame.Bounds.CenterPoint;
             foreach (var item in Items.Items)
             {

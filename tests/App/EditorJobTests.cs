@@ -36,6 +36,7 @@ public class EditorJobTests
             stroke embroidery_draw_scroll_view 400 1300 600 1300
             png editable_view {device.File("erased.png")}
             tap main_edit_undo_btn
+            tap main_edit_undo_btn
             png editable_view {device.File("undone.png")}
 
             """);
@@ -54,7 +55,7 @@ public class EditorJobTests
             Assert.True(White(erased, 500, 1300), "the eraser's cut");
         }
         using var undone = SKBitmap.Decode(device.File("undone.png"));
-        Assert.True(Dark(undone, 500, 1300));
+        Assert.True(Dark(undone, 500, 1300) && Dark(undone, 500, 1120), "the cut and the halving undone");
     }
 
     [Fact]

@@ -34,12 +34,14 @@ namespace ScanCanvas.Core
         public void Prohibit(bool prohibit = true) => prohibited = prohibit;
 
         /// <summary>
-        /// Ends Prohibit; a change made meanwhile is recorded as one step.
+        /// Ends Prohibit; a change made meanwhile is recorded as one step (an Unprohibit with no Prohibit
+        /// before it records nothing).
         /// </summary>
         public void Unprohibit(bool changed)
         {
+            var ending = prohibited;
             prohibited = false;
-            if (changed)
+            if (changed && ending)
             {
                 Record();
             }
