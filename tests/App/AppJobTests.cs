@@ -14,6 +14,7 @@ public class AppJobTests
         tap main_edit_save_tev
         type edit_text Flower
         answer positive
+        wait main_edit_save_tev
         toasts
         nav
 
