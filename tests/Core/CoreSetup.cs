@@ -1,6 +1,5 @@
 using TelmeVo.Core.Models.Common;
 using TelmeVo.Core.Models.DataBase;
-using TelmeVo.Core.Models.EmbDraw;
 using TelmeVo.Core.Models.Services;
 
 namespace TelmeVo.Tests;
@@ -23,25 +22,9 @@ public static class CoreSetup
             AndroidStandIn.Device.DataRoot = Directory.CreateTempSubdirectory("telmevo-core").FullName;
             ICM.RegisterType<IFileService, FileServiceBase>();
             ICM.RegisterInstance<IEnvironmentService>(new EnvironmentServiceBase());
-            ICM.RegisterType<IFontService, FontService>();
+            ICM.RegisterType<IFontService, TelmeVo.android.ServicesProvider.FontServiceProvider>();
             _ = DataContext.Instance; // clears the (still empty) cache folder, as at the app's start
             done = true;
-        }
-    }
-
-    /// <summary>The stitch engine as 001's FontServiceProvider hands it to 002 (the 100 x 100 mm hoop).</summary>
-    private sealed class FontService : IFontService
-    {
-        public string GetDrawingPesx(nint ptr, int vectorNum, HOOP_SIZE size, bool isUsedHoopMask)
-        {
-            var engine = MobileEmb.MobileEmbUtil.Instance();
-            return engine.GetDrawingPesx(engine.GetDrawingPesxStringCount(ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask), ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask);
-        }
-
-        public string GetDrawingDst(nint ptr, int vectorNum, HOOP_SIZE size, bool isUsedHoopMask)
-        {
-            var engine = MobileEmb.MobileEmbUtil.Instance();
-            return engine.GetDrawingDst(engine.GetDrawingDstStringCount(ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask), ptr, vectorNum, MobileEmb.HOOP_SIZE.W100_H100, isUsedHoopMask);
         }
     }
 }
