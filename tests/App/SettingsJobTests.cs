@@ -32,7 +32,7 @@ public class SettingsJobTests
     public void Job12_SettingsOpenTheSupportPageAndInformationWhereTurningTheConsentOffStopsTheUsageLogs()
     {
         using var device = new DeviceRun();
-        var output = device.Run("""
+        var output = device.Run($"""
             tap agree_send_data_check
             tap agree_eula_button
             uploads 1
@@ -48,6 +48,8 @@ public class SettingsJobTests
             answer positive
             tap information_privacy_policy_linear
             screen
+            tap "{I18N.PrivacyPolicyLinkText5}"
+            intents
             answer positive
             tap information_collect_data_switch
             nav
@@ -59,6 +61,8 @@ public class SettingsJobTests
         Assert.Contains("multi_license_content TextView \"" + ResourcesLoader.GetString("license.txt")[..30], output);
         Assert.Contains("android:message TextView \"" + I18N.EULAContentMessage[..30], output);
         Assert.Contains($"android:title TextView \"{I18N.PrivacyPolicyHead}\"", output);
+        Assert.Contains($"    link \"{I18N.PrivacyPolicyLinkText6}\"\n  android:button1", output);
+        Assert.Contains($"> intents\nintent: android.intent.action.VIEW {AppWebUrl.PrivacyPolicyLink5}\n", output);
         Assert.EndsWith("> nav\n= activity MainActivity\n", output);
 
         var next = device.Run("wait 1000\nuploads\nmenu nav_setting\ntap settings_information_linear\nscreen\n");

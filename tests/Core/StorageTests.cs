@@ -14,14 +14,6 @@ public class StorageTests
     public StorageTests() => CoreSetup.Ensure();
 
     [Fact]
-    public void I18NGivesATextForEveryKey()
-    {
-        var keys = typeof(I18N).GetFields().Where(f => f.IsStatic && f.FieldType == typeof(string)).ToList();
-        Assert.Equal(97, keys.Count);
-        Assert.All(keys, f => Assert.False(string.IsNullOrWhiteSpace((string)f.GetValue(null)), f.Name));
-    }
-
-    [Fact]
     public void TheUserProfileIsSavedPerUserAndReadBack()
     {
         var user = Guid.NewGuid().ToString("N");

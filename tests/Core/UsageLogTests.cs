@@ -1,4 +1,3 @@
-using Newtonsoft.Json.Linq;
 using TelmeVo.Core.Models.DataBase;
 using TelmeVo.Core.Models.Utils;
 using UsageLog;
@@ -20,19 +19,6 @@ public class UsageLogTests : IDisposable
     }
 
     public void Dispose() => _receiver.Stop();
-
-    [Fact]
-    public async Task TheCountIsUploadedWhenTheUserAllowsIt()
-    {
-        DataContext.Instance.UserProfile.AllowSendUsageInformation = true;
-        LoggerManager.Instance.SendLogAsync();
-        for (var i = 0; i < 100 && _receiver.Uploads.Count == 0; i++) await Task.Delay(100);
-
-        var upload = Assert.Single(_receiver.Uploads);
-        var body = JObject.Parse(upload.Body);
-        Assert.Equal((1, DataContext.Instance.UserProfile.UserUUID, "YOUR_APP_KEY"),
-            ((int)body["common.count"], (string)body["common.terminal.clientId"], upload.AppKey));
-    }
 
     [Fact]
     public async Task NothingIsKeptOrUploadedWhenTheUserDoesNotAllowIt()

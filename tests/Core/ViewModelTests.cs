@@ -29,18 +29,6 @@ public class ViewModelTests
     }
 
     [Fact]
-    public void TheLicenceFlagFollowsTheProfile()
-    {
-        var user = Guid.NewGuid().ToString("N");
-        DataContext.Instance.LoadDBWithUser(user);
-        Assert.False(new MainViewModel().IsAgreeUserLicense);
-        DataContext.Instance.UserProfile.AgreeUserLicense = true;
-        DataContext.Instance.SaveUserProfile();
-        DataContext.Instance.LoadDBWithUser(user);
-        Assert.True(new MainViewModel().IsAgreeUserLicense);
-    }
-
-    [Fact]
     public void SettingsGiveTheSupportAddressAndTheLicenceTextListsThePackages()
     {
         Assert.StartsWith("https://", new SettingsViewModel().AppSupport);

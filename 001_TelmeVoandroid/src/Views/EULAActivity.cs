@@ -51,8 +51,8 @@ public class EULAActivity : UICompatActivity
     }
 
     /// <summary>
-    /// The privacy text: the content followed by the six link texts, each opening the privacy
-    /// address of the same number.
+    /// The privacy text: the content followed by the six link texts, each on a line of its own and
+    /// opening the privacy address of the same number.
     /// </summary>
     internal static void SetPrivacyPolicyText(TextView textView)
     {
@@ -66,12 +66,12 @@ public class EULAActivity : UICompatActivity
             (I18N.PrivacyPolicyLinkText6, AppWebUrl.PrivacyPolicyLink6),
         ];
         var content = I18N.PrivacyPolicyContent + "\n";
-        var text = new SpannableString(content + string.Concat(links.Select(l => l.Text)));
+        var text = new SpannableString(content + string.Join("\n", links.Select(l => l.Text)));
         var start = content.Length;
         foreach (var link in links)
         {
             text.SetSpan(new LinkSpan(link.Url), start, start + link.Text.Length, SpanTypes.ExclusiveExclusive);
-            start += link.Text.Length;
+            start += link.Text.Length + 1;
         }
         textView.SetText(text, TextView.BufferType.Spannable);
         textView.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;

@@ -8,34 +8,22 @@ namespace ScanCanvas.Misc
         public static bool IsEqual(double a, double b, double epsilon = 1e-9) => Math.Abs(a - b) <= epsilon;
     }
 
-    public struct ArgbColor
-    {
-        private readonly uint argb;
-
-        public ArgbColor(uint argb)
-        {
-            this.argb = argb;
-        }
-
-        public long ToArgb() => argb;
-    }
-
     public static class ColorTranslator
     {
         /// <summary>
         /// Reads an HTML colour (#rgb, #rrggbb or #aarrggbb); anything else gives defaultArgb.
         /// </summary>
-        public static ArgbColor FromHtml(string html, uint defaultArgb, bool throwOnError)
+        public static System.Drawing.Color FromHtml(string html, uint defaultArgb, bool throwOnError)
         {
             if (SKColor.TryParse(html?.Trim() ?? "", out var color))
             {
-                return new ArgbColor((uint)color);
+                return System.Drawing.Color.FromArgb((int)(uint)color);
             }
             if (throwOnError)
             {
                 throw new FormatException(html);
             }
-            return new ArgbColor(defaultArgb);
+            return System.Drawing.Color.FromArgb((int)defaultArgb);
         }
     }
 }

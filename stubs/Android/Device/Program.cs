@@ -131,7 +131,8 @@ static class Program
         switch (w[0])
         {
             case "tap" when w.Count is 2 or 3:
-                Tap(Find(w[1], w.Count == 3 ? Int(w[2]) : 0));
+                if (w.Count == 2 && Links(Device.Screen).FirstOrDefault(l => l.Text == w[1]) is { View: not null } link) link.Span.OnClick(link.View);
+                else Tap(Find(w[1], w.Count == 3 ? Int(w[2]) : 0));
                 break;
             case "nav" when w.Count == 1:
                 var bar = Shown(Device.Screen).OfType<Toolbar>().FirstOrDefault(t => t.GetChildAt(0) is ImageButton { Id: View.NoId })
@@ -330,6 +331,14 @@ static class Program
         return n < found.Count ? found[n] : throw new UserError(found.Count == 0 ? $"no view {name} on screen" : $"only {found.Count} views {name} on screen");
     }
 
+    /// <summary>The linked pieces (ClickableSpan) of the shown texts: what a tap on that piece of text clicks.</summary>
+    static IEnumerable<(TextView View, Android.Text.Style.ClickableSpan Span, string Text)> Links(View? root) =>
+        from t in Shown(root).OfType<TextView>()
+        where t.MovementMethod is Android.Text.Method.LinkMovementMethod && t.TextFormatted is Android.Text.ISpanned
+        let spanned = (Android.Text.ISpanned)t.TextFormatted
+        from span in spanned.GetSpans(0, spanned.Length(), null).OfType<Android.Text.Style.ClickableSpan>()
+        select (t, span, t.Text[spanned.GetSpanStart(span)..spanned.GetSpanEnd(span)]);
+
     static IEnumerable<View> Shown(View? view)
     {
         if (view == null || view.Visibility != ViewStates.Visible) yield break;
@@ -355,6 +364,7 @@ static class Program
         if (!view.Enabled) parts.Add("disabled");
         if (view.Selected) parts.Add("selected");
         Out.WriteLine(new string(' ', depth * 2 - 2) + string.Join(' ', parts));
+        if (view is TextView) foreach (var link in Links(view)) Out.WriteLine(new string(' ', depth * 2) + "link " + Text(link.Text));
         if (view is ViewGroup g)
             for (int i = 0; i < g.ChildCount; i++) Print(g.GetChildAt(i)!, depth + 1);
     }

@@ -293,8 +293,8 @@ namespace TelmeVo.Core.Models.Utils
             }
             catch
             {
-                // On any parse failure the result is an empty string, so a caller that saves this
-                // result replaces the SVG with nothing.
+                // On any parse failure the result is an empty string; SvgCreator then keeps the SVG
+                // without the thumbnail.
                 return string.Empty;
             }
         }

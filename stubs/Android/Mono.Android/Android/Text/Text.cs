@@ -11,6 +11,8 @@ namespace Android.Text
     public interface ISpanned : ICharSequence
     {
         Java.Lang.Object[] GetSpans(int start, int end, Java.Lang.Class? type);
+        int GetSpanStart(Java.Lang.Object tag);
+        int GetSpanEnd(Java.Lang.Object tag);
     }
 
     public interface IEditable : ISpanned { }
@@ -24,6 +26,8 @@ namespace Android.Text
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => spans.Add((what, start, end));
         public Java.Lang.Object[] GetSpans(int start, int end, Java.Lang.Class? type) =>
             spans.Where(s => s.Start < end && s.End > start).Select(s => s.What).ToArray();
+        public int GetSpanStart(Java.Lang.Object tag) => spans.Find(s => s.What == tag) is { What: not null } s ? s.Start : -1;
+        public int GetSpanEnd(Java.Lang.Object tag) => spans.Find(s => s.What == tag) is { What: not null } s ? s.End : -1;
         public int Length() => text.Length;
         public char CharAt(int index) => text[index];
         public override string ToString() => text;
