@@ -334,8 +334,8 @@ static class Program
     /// <summary>The linked pieces (ClickableSpan) of the shown texts: what a tap on that piece of text clicks.</summary>
     static IEnumerable<(TextView View, Android.Text.Style.ClickableSpan Span, string Text)> Links(View? root) =>
         from t in Shown(root).OfType<TextView>()
-        where t.MovementMethod is Android.Text.Method.LinkMovementMethod && t.TextFormatted is Android.Text.ISpanned
-        let spanned = (Android.Text.ISpanned)t.TextFormatted
+        let spanned = t.TextFormatted as Android.Text.ISpanned
+        where t.MovementMethod is Android.Text.Method.LinkMovementMethod && spanned != null
         from span in spanned.GetSpans(0, spanned.Length(), null).OfType<Android.Text.Style.ClickableSpan>()
         select (t, span, t.Text[spanned.GetSpanStart(span)..spanned.GetSpanEnd(span)]);
 
