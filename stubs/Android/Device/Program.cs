@@ -84,6 +84,8 @@ static class Program
                 try { Run(words); }
                 catch (UserError e) { errors++; Out.WriteLine("error: " + e.Message); }
                 Settle(100, 3000);
+                // a user acts on what the screen shows: the pace counts from when it went quiet
+                if (UserActions.Contains(words[0]) || words[0] == "wait") lastAction = Environment.TickCount64;
                 ShowTop();
             }
         }
@@ -114,6 +116,7 @@ static class Program
         ((Application)Activator.CreateInstance(application)!).OnCreate();
         Device.Launch(launcher);
         Settle(100, 10000);
+        lastAction = Environment.TickCount64;
         ShowTop();
     }
 
@@ -121,12 +124,11 @@ static class Program
 
     static void Run(List<string> w)
     {
-        // a user's hand: one action at least the pace after the last (the device runs on meanwhile)
+        // a user's hand: one action at least the pace after the screen settled from the last (the device runs on meanwhile)
         if (UserActions.Contains(w[0]))
         {
             long due = lastAction + pace - Environment.TickCount64;
             if (due > 0) Looper.MainLooper.RunUntil(() => false, TimeSpan.FromMilliseconds(due));
-            lastAction = Environment.TickCount64;
         }
         switch (w[0])
         {
