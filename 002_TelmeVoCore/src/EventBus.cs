@@ -117,7 +117,11 @@ namespace TelmeVo.Core
         /// <param name="messageEvent">The event message.</param>
         public void Send(MessageEvent messageEvent)
         {
-            sendMessagesQueue.Enqueue(messageEvent);
+            // The queue is locked, as the background loop dequeues from it on another thread.
+            lock (sendMessagesQueue)
+            {
+                sendMessagesQueue.Enqueue(messageEvent);
+            }
         }
         /// <summary>
         /// Dispatches the message. messages.
@@ -125,7 +129,7 @@ namespace TelmeVo.Core
         /// <param name="messageEvent">The event messaging.</param>
         public void DispatchMessage(MessageEvent messageEvent)
         {
-            // Receiver exceptions are swallowed. A throw stops later receivers from seeing that
+            // Receiver exceptions are swallowed, each on its own, so later receivers still see that
             // message.
             try
             {
@@ -138,7 +142,11 @@ namespace TelmeVo.Core
                         // A receiver with null ReceiverMessageIds never gets any message.
                         if (receiver.ReceiverMessageIds?.Contains(messageEvent.Id) == true)
                         {
-                            receiver.Receiver?.Invoke(messageEvent);
+                            try
+                            {
+                                receiver.Receiver?.Invoke(messageEvent);
+                            }
+                            catch (Exception) { }
                         }
                     }
                 }
@@ -221,9 +229,14 @@ namespace TelmeVo.Core
                 return;
             }
             semaphore.Wait();
+            MessageEvent messageEvent;
+            lock (queue)
+            {
+                messageEvent = queue.Dequeue();
+            }
             // DispatchMessage decrements the pending count and the increment below restores it.
             // Send never increments, so queued messages leave the count unchanged overall.
-            DispatchMessage(queue.Dequeue());
+            DispatchMessage(messageEvent);
             semaphore.Release();
             Interlocked.Increment(ref _pendingEventNumber);
         }
