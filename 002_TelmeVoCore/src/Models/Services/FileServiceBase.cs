@@ -50,21 +50,23 @@ namespace TelmeVo.Core.Models.Services
             }
         }
 
-        public void WriteAllText(string path, string content, bool isEncrypt = false)
+        public bool WriteAllText(string path, string content, bool isEncrypt = false)
         {
             try
             {
                 if (isEncrypt)
                 {
-                    WriteAllByte(path, Encoding.UTF8.GetBytes(content), true);
+                    return WriteAllByte(path, Encoding.UTF8.GetBytes(content), true);
                 }
                 else
                 {
                     System.IO.File.WriteAllText(path, content);
                 }
+                return true;
             }
             catch
             {
+                return false;
             }
         }
 

@@ -11,9 +11,9 @@ public interface IFileService
     /// </summary>
     string ReadAllText(string path, bool isDecrypt = false);
     byte[] ReadAllByte(string path, bool isDecrypt = false);
-    void WriteAllText(string path, string content, bool isEncrypt = false);
+    bool WriteAllText(string path, string content, bool isEncrypt = false);
     /// <summary>
-    /// Unlike WriteAllText, this write reports success as a bool.
+    /// Like WriteAllText, this write reports success as a bool.
     /// </summary>
     bool WriteAllByte(string path, byte[] data, bool isEncrypt = false);
     bool CreateDirectory(string path);

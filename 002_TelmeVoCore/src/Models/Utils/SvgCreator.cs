@@ -103,12 +103,16 @@ namespace TelmeVo.Core.Models.Utils
 
         public void DeleteAutoSaveFile()
         {
-            try
+            // Under SaveLock, so an auto-save still writing the cache file does not bring it back.
+            lock (SaveLock)
             {
-                if (Directory.Exists(autoSaveFolder))
-                    Directory.Delete(autoSaveFolder, true);
+                try
+                {
+                    if (Directory.Exists(autoSaveFolder))
+                        Directory.Delete(autoSaveFolder, true);
+                }
+                catch { }
             }
-            catch { }
         }
 
         public void AddAutoSaveListener()
@@ -225,6 +229,9 @@ namespace TelmeVo.Core.Models.Utils
                 return SaveResultType.MaxSpace;
 
             var drawSvgBytes = CreateSaveData(currentSaveType, false);
+            // As for the auto-save, the one-byte out-of-memory placeholder is not the drawing.
+            if (drawSvgBytes == null || drawSvgBytes.Length <= 1)
+                return SaveResultType.SaveFail;
             var createdAt = (int)DateTimeOffset.Now.ToUnixTimeSeconds();
             // The Unix-seconds prefix keeps folders distinct when the same name is saved twice;
             // two saves of one name within the same second share a folder.
@@ -253,7 +260,8 @@ namespace TelmeVo.Core.Models.Utils
                 ThumbnailName = thumbnailPath,
                 TempFileName = jsonPath
             };
-            ICM.Resolve<IFileService>().WriteAllText(jsonPath.GetMycreaionsSavePath(), Newtonsoft.Json.JsonConvert.SerializeObject(savedThumbnail));
+            if (!ICM.Resolve<IFileService>().WriteAllText(jsonPath.GetMycreaionsSavePath(), Newtonsoft.Json.JsonConvert.SerializeObject(savedThumbnail)))
+                return SaveResultType.SaveFail;
 
             // The earlier folder of this creation is deleted only after all three new files are
             // written, so a failed write leaves the previous copy in place; a save into that same
@@ -300,8 +308,8 @@ namespace TelmeVo.Core.Models.Utils
                 if (!autoSave && e is OutOfMemoryException)
                 {
                     // OutOfMemoryException on a manual save yields a one-byte array instead of
-                    // null, so the caller still has data to write; AutoSave skips it because it
-                    // requires more than one byte.
+                    // null; SaveToLocal and AutoSave both skip it because they require more than
+                    // one byte.
                     return new byte[1]; // 使有个值尺寸不为0,
                 }
 
