@@ -38,4 +38,16 @@ public class LayoutTests
         }
         Assert.True(black > 20 && blue > 20, $"{black} black, {blue} blue pixels");
     }
+
+    [Fact]
+    public void AThreadAttributeWhoseValueHoldsASpaceLeavesTheThreadsAndStitchesAsTheyAre()
+    {
+        var (_, pesx) = EmbroideryUtil.CreatePesx(EmbroideryTests.Drawing(), HOOP_SIZE.W100_H100);
+        var named = pesx.Replace(" x-bilemb-threadcode=", " x-bilemb-threadname=\"Light blue\" x-bilemb-threadcode=");
+        using var layout = new LayoutDelegate(ScanCanvasUtil.CreatePreviewManager(false, false, false), named);
+        layout.SetTransferPesx(named);
+
+        Assert.Equal(PesxToPen.ConvertEmb(pesx).Buffer.Length / 4, layout.TotalStitchCount);
+        Assert.Equal(["900", "405"], layout.ThreadInfos.Select(t => t.Color.ColorCode));
+    }
 }

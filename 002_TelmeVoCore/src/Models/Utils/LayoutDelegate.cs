@@ -249,7 +249,8 @@ namespace TelmeVo.Core.Models.Utils
             }
             else if(DrawOption.DrawFrameType != DrawOption.FrameType.Clear)
             {
-                canvas.DrawRect(artboardRectPx,new SKPaint() { Color = SKColors.White});
+                using var whitePaint = new SKPaint() { Color = SKColors.White};
+                canvas.DrawRect(artboardRectPx,whitePaint);
             }
 
             if(DrawOption.DrawGrid)
@@ -278,8 +279,9 @@ namespace TelmeVo.Core.Models.Utils
                         // that can draw the unit text. With no such character it is '\0', which is
                         // not whitespace, so MatchCharacter is used.
                         char lastChar = ArtboardSize.SizeStr.Where(c => !char.IsPunctuation(c) && !char.IsNumber(c)).LastOrDefault();
-                        SKFont textfont = char.IsWhiteSpace(lastChar) ? SKTypeface.Default.ToFont(textSize) : SKFontManager.Default.MatchCharacter(lastChar)?.ToFont(textSize);
-                        canvas.DrawText(ArtboardSize.SizeStr, (float)artboardRectPx.Left, (float)artboardRectPx.Top - ConvertPxToFix(DrawOption.TextBottom), textfont, new SKPaint() { Color = textColor });
+                        using SKFont textfont = char.IsWhiteSpace(lastChar) ? SKTypeface.Default.ToFont(textSize) : SKFontManager.Default.MatchCharacter(lastChar)?.ToFont(textSize);
+                        using var textPaint = new SKPaint() { Color = textColor };
+                        canvas.DrawText(ArtboardSize.SizeStr, (float)artboardRectPx.Left, (float)artboardRectPx.Top - ConvertPxToFix(DrawOption.TextBottom), textfont, textPaint);
                     }
                 }
             }
@@ -468,8 +470,9 @@ namespace TelmeVo.Core.Models.Utils
                     && item.AdditionalInformation.Contains("x-bilemb-threadcode"))
                 {
                     // The extra info is read as space-separated key="value" pairs. A part with no
-                    // '=' or a repeated key throws here.
-                    var match = item.AdditionalInformation?.Split(' ').Select(part => part.Split('=')).ToDictionary(split => split[0].Trim('"'), split => split[1].Trim('"'));
+                    // '=' (the words of a value after a space) is skipped, and a repeated key keeps
+                    // its first value.
+                    var match = item.AdditionalInformation?.Split(' ').Select(part => part.Split('=')).Where(split => split.Length > 1).GroupBy(split => split[0].Trim('"')).ToDictionary(group => group.Key, group => group.First()[1].Trim('"'));
                     if(match != null && match.Any())
                     {
                         // A chart code that cannot be parsed becomes 0. The thread code is
