@@ -7,6 +7,7 @@ using TelmeVo.Core.Models;
 using TelmeVo.Core.Models.Common;
 using TelmeVo.Core.Models.DataBase;
 using TelmeVo.Core.Models.Services;
+using TelmeVo.Core.Models.Utils;
 using TelmeVo.Core.ViewModels;
 using TelmeVo.Tests.FreeEditView;
 using Xunit;
@@ -80,6 +81,10 @@ public class EditorViewModelTests
         DataContext.Instance.LoadDBWithUser(user); // the settings stay in the user's profile
         Assert.Equal((BrushMode.Satin, 70), (vm.PenMode, vm.CurrentBackgroundImageOpacity));
     }
+
+    [Fact]
+    public void AnObjectWithNoFreeFormIsPlainColors() =>
+        Assert.Equal(FreeFormContentType.Colors, ScanCanvasUtil.GetFreeFormContentType(new global::ScanCanvas.SCGroup(), out _));
 
     [Fact]
     public async Task SimulatorGetsTheEditorsStitchingAsFramesAndKeepsItsVideoInAFolderOfItsOwn()

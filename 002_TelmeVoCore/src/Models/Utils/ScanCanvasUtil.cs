@@ -253,10 +253,14 @@ public partial class ScanCanvasUtil
         var freeForms = GetFreeForms(obj);
 
         var freeForm = freeForms.FirstOrDefault();
+        // An object with no free form is plain colors, as it is for a print icon.
+        if (freeForm == null)
+        {
+            return FreeFormContentType.Colors;
+        }
 
         // A removed object counts as plain colors only when it has no text form and its first form
-        // is not an embroidery path. This check reads the first form, so it expects at least one
-        // free form.
+        // is not an embroidery path.
         if (AsuraType.IsRemoved(obj.AsuraType) && GetTextObject(obj) == null && freeForm.LineProp.CutDraw != CutDrawType.EmbroideryPath)
         {
             return FreeFormContentType.Colors;
