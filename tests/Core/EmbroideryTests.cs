@@ -69,6 +69,14 @@ public class EmbroideryTests
     }
 
     [Fact]
+    public void AnEmbroideryTextWithNoHeightIsDrawnAtTheMinimumHeight()
+    {
+        var text = XElement.Parse("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"50\"><path d=\"M0 0 L50 10\" stroke=\"black\"/></svg>");
+        using var image = SkiaSharp.SKBitmap.Decode(SvgUtil.CreateImageByEmbFontString(text));
+        Assert.Equal((50, 28), (image.Width, image.Height));
+    }
+
+    [Fact]
     public void PesxToPenHoldsEveryStitchOfThePesxInOrder()
     {
         var (_, pesx) = EmbroideryUtil.CreatePesx(Drawing(), HOOP_SIZE.W100_H100);

@@ -64,10 +64,11 @@ namespace TelmeVo.Core.Models.Utils
             using SKCanvas canvas = new SKCanvas(bitmap);
             // The SVG is loaded at the final bitmap size, so it is drawn to fill the bitmap rather
             // than at its own declared size.
-            SKPicture picture = new SKSvg(new SKSize((float)imageSize.W,(float)imageSize.H)).Load(pattern.CreateReader());
+            using SKPicture picture = new SKSvg(new SKSize((float)imageSize.W,(float)imageSize.H)).Load(pattern.CreateReader());
             canvas.DrawPicture(picture);
             // The quality value of 100 has no effect on lossless PNG output.
-            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            using SKData png = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+            return png.ToArray();
         }
 
         /// <summary>
@@ -105,9 +106,10 @@ namespace TelmeVo.Core.Models.Utils
 
             using SKBitmap bitmap = new SKBitmap((int)width, (int)height);
             using SKCanvas canvas = new SKCanvas(bitmap);
-            SKPicture picture = new SKSvg(new SKSize(width, height)).Load(pattern.CreateReader());
+            using SKPicture picture = new SKSvg(new SKSize(width, height)).Load(pattern.CreateReader());
             canvas.DrawPicture(picture);
-            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            using SKData png = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+            return png.ToArray();
         }
 
         /// <summary>
@@ -123,18 +125,19 @@ namespace TelmeVo.Core.Models.Utils
             var width = Math.Ceiling(pattern.GetWidth());
             var height = pattern.GetHeight();
             // Short text is scaled up to minHeight while keeping its ratio. For example, 50x14
-            // becomes 100x28. A height of 0 makes the ratio infinite or NaN.
+            // becomes 100x28. A height of 0 gives no ratio, so the width is kept.
             if (height<minHeight)
             {
                 var ratio = width / height;
                 height = minHeight;
-                width = ratio * height;
+                width = double.IsFinite(ratio) ? ratio * height : width;
             }               
             using SKBitmap bitmap = new SKBitmap((int)width, (int)height);
             using SKCanvas canvas = new SKCanvas(bitmap);
-            SKPicture picture = new SKSvg(new SKSize((float)width,height)).Load(pattern.CreateReader());
+            using SKPicture picture = new SKSvg(new SKSize((float)width,height)).Load(pattern.CreateReader());
             canvas.DrawPicture(picture);
-            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            using SKData png = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+            return png.ToArray();
         }
         /// <summary>
         /// 画像をタイル貼りして目標サイズの画像を作成する
