@@ -36,7 +36,7 @@ namespace ScanCanvas.Geometry
 
         public static double MMToInch(double mm) => mm / 25.4;
 
-        public static double PixelToMM(long px) => px * MMPerPixel;
+        public static double PixelToMM(double px) => px * MMPerPixel;
 
         public static double PixelToSC(this double px) => MMToSC(px * MMPerPixel);
 

@@ -45,10 +45,8 @@ namespace TelmeVo.Core.Models.Utils
                 {
                     var widthPx = float.Parse(widthAttribute.Value.Replace("px", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture);
                     var heightPx = float.Parse(heightAttribute.Value.Replace("px", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture);
-                    // Pixels are truncated to whole numbers before conversion, so fractional px
-                    // values are lost.
-                    width = (float)ScanCanvas.Geometry.UnitConverter.PixelToMM((long)widthPx);
-                    height = (float)ScanCanvas.Geometry.UnitConverter.PixelToMM((long)heightPx);
+                    width = (float)ScanCanvas.Geometry.UnitConverter.PixelToMM(widthPx);
+                    height = (float)ScanCanvas.Geometry.UnitConverter.PixelToMM(heightPx);
                 }
                 return (width, height);
             }
