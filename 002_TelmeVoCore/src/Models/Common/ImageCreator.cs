@@ -90,7 +90,8 @@ namespace TelmeVo.Core.Models.Common
             var fileName = $"{DateTime.UtcNow.ToBinary()}_preview_emb.png";
             var savePath = Path.Combine(cacheDir, fileName);
             using var saveFileStream = new FileStream(savePath, FileMode.Create);
-            bitmap.Encode(SKEncodedImageFormat.Png, 100).SaveTo(saveFileStream);
+            using var png = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+            png.SaveTo(saveFileStream);
             return savePath;
         }
     }

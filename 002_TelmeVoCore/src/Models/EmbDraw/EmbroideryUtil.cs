@@ -269,15 +269,20 @@ public class EmbroideryUtil
         for (int i = 0; i < length_vectors; i++)
             Marshal.StructureToPtr(drawing_vectors[i], ptr + i * struct_size, false);
 
-        var pesx_content = ICM.Resolve<IFontService>().GetDrawingPesx(ptr, length_vectors, hoop_size, isUsedHoopMask);
-
-        // Freeing only happens if the native call returns; an exception there leaves these buffers
-        // allocated.
-        Marshal.FreeHGlobal(ptr);
-        foreach (var a in drawing_vectors)
+        string pesx_content;
+        try
         {
-            Marshal.FreeHGlobal(a.x);
-            Marshal.FreeHGlobal(a.y);
+            pesx_content = ICM.Resolve<IFontService>().GetDrawingPesx(ptr, length_vectors, hoop_size, isUsedHoopMask);
+        }
+        finally
+        {
+            // Freed also when the native call throws.
+            Marshal.FreeHGlobal(ptr);
+            foreach (var a in drawing_vectors)
+            {
+                Marshal.FreeHGlobal(a.x);
+                Marshal.FreeHGlobal(a.y);
+            }
         }
 
         return pesx_content;
@@ -320,13 +325,19 @@ public class EmbroideryUtil
         for (int i = 0; i < length_vectors; i++)
             Marshal.StructureToPtr(drawing_vectors[i], ptr + i * struct_size, false);
 
-        var pesx_content = ICM.Resolve<IFontService>().GetDrawingDst(ptr, length_vectors, hoop_size, isUsedHoopMask);
-
-        Marshal.FreeHGlobal(ptr);
-        foreach (var a in drawing_vectors)
+        string pesx_content;
+        try
         {
-            Marshal.FreeHGlobal(a.x);
-            Marshal.FreeHGlobal(a.y);
+            pesx_content = ICM.Resolve<IFontService>().GetDrawingDst(ptr, length_vectors, hoop_size, isUsedHoopMask);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(ptr);
+            foreach (var a in drawing_vectors)
+            {
+                Marshal.FreeHGlobal(a.x);
+                Marshal.FreeHGlobal(a.y);
+            }
         }
 
         return pesx_content;

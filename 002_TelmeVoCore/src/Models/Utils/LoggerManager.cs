@@ -150,13 +150,13 @@ namespace TelmeVo.Core.Models.Utils
         {
             try
             {
-                // The read and the write are locked one at a time, not together, so two saves
-                // running at once can both write from the same old list.
-                var list = LoadFromLocal();
-                list.Add(info);
-                var json = JsonConvert.SerializeObject(list);
+                // The read and the write are locked together, so two saves running at once, or a
+                // save and SendLog's removal, do not write from the same old list.
                 lock (locker)
                 {
+                    var list = LoadFromLocal();
+                    list.Add(info);
+                    var json = JsonConvert.SerializeObject(list);
                     ICM.Resolve<IFileService>().WriteAllText(LocalLogFilePath, json, false);
                 }
             }
