@@ -3,20 +3,18 @@ using System.Runtime.InteropServices;
 namespace MobileEmb;
 
 /// <summary>
-/// Sequential layout so the native side reads fields in declared order; x and y marshal inline as
-/// exactly two floats each.
+/// Sequential layout so the native side reads fields in declared order; x and y point to the
+/// unmanaged arrays of the points.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
 public struct DrawVector
 {
     /// <summary>
-    /// Count of points, in the field's own words; only two x and two y values are marshalled.
+    /// Count of points, in the field's own words; x and y each point to that many floats.
     /// </summary>
     public int points_num; // 点の点数
-    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2, ArraySubType = UnmanagedType.R4)]
-    public float[] x; // 座標X [mm]
-    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2, ArraySubType = UnmanagedType.R4)]
-    public float[] y; // 座標Y [mm]
+    public nint x; // 座標X [mm]
+    public nint y; // 座標Y [mm]
     public int lineBrandCode; // 線枠のブランドコード
     public int lineColorCode; // 線枠の色コード
     public int shapeBrandCode; // 図形のブランドコード

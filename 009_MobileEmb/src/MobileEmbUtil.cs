@@ -35,30 +35,21 @@ public class MobileEmbUtil
         DrawVector[] vecArray = new DrawVector[arraySize];
         vecArray[0] = new DrawVector();
         vecArray[0].points_num = 4;
-        // Only the first two elements are marshalled because the struct fixes x and y at two
-        // floats each.
-        vecArray[0].x = new float[4];
-        vecArray[0].y = new float[4];
-        vecArray[0].x[0] = 100;
-        vecArray[0].y[0] = 300;
-        vecArray[0].x[1] = 200;
-        vecArray[0].y[1] = 300;
-        vecArray[0].x[2] = 200;
-        vecArray[0].y[2] = 400;
-        vecArray[0].x[3] = 100;
-        vecArray[0].y[3] = 400;
+        // x and y point to unmanaged copies of the points, freed after the native calls.
+        vecArray[0].x = Marshal.AllocHGlobal(4 * sizeof(float));
+        vecArray[0].y = Marshal.AllocHGlobal(4 * sizeof(float));
+        Marshal.Copy(new float[] { 100, 200, 200, 100 }, 0, vecArray[0].x, 4);
+        Marshal.Copy(new float[] { 300, 300, 400, 400 }, 0, vecArray[0].y, 4);
         vecArray[0].lineBrandCode = 13;
         vecArray[0].lineColorCode = 85;
         vecArray[0].line_type = LINE_TYPE.SATIN;
 
         vecArray[1] = new DrawVector();
         vecArray[1].points_num = 2;
-        vecArray[1].x = new float[2];
-        vecArray[1].y = new float[2];
-        vecArray[1].x[0] = 400;
-        vecArray[1].y[0] = 500;
-        vecArray[1].x[1] = 100;
-        vecArray[1].y[1] = 310;
+        vecArray[1].x = Marshal.AllocHGlobal(2 * sizeof(float));
+        vecArray[1].y = Marshal.AllocHGlobal(2 * sizeof(float));
+        Marshal.Copy(new float[] { 400, 100 }, 0, vecArray[1].x, 2);
+        Marshal.Copy(new float[] { 500, 310 }, 0, vecArray[1].y, 2);
         vecArray[1].lineBrandCode = 13;
         vecArray[1].lineColorCode = 85;
         vecArray[1].line_type = LINE_TYPE.RUNNING;
@@ -87,6 +78,11 @@ public class MobileEmbUtil
         byte[] buffer = new byte[pesx_length];
         myMobileEmb.GetDrawingPesx(ptr, arraySize, size_, isUsedHoopMask, ref buffer);
         string buffer_ = System.Text.Encoding.UTF8.GetString(buffer);
+        foreach (var vec in vecArray)
+        {
+            Marshal.FreeHGlobal(vec.x);
+            Marshal.FreeHGlobal(vec.y);
+        }
     }
 
     public int GetDrawingPesxStringCount(IntPtr ptr, int vectorNum, HOOP_SIZE size, bool isUsedHoopMask)
