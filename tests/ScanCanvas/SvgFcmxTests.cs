@@ -5,6 +5,8 @@ using ScanCanvas.Figure;
 using ScanCanvas.Figure.LineProperty;
 using ScanCanvas.Figure.Svg;
 using ScanCanvas.Geometry;
+using ScanCanvas.SCUIElements;
+using ScanCanvas.Structures;
 using ScanCanvas.Tool;
 using SkiaSharp;
 using Xunit;
@@ -57,6 +59,23 @@ public class SvgFcmxTests
 
         Assert.Equal(SvgBuildResult.SvgBuildError.TagIsNotSvg, FreeFormBuilder.BuildFromSvg(manager, "<html/>").Error);
         Assert.Equal(SvgBuildResult.SvgBuildError.TagNotFound, FreeFormBuilder.BuildFromSvg(manager, "no tag").Error);
+    }
+
+    [Fact]
+    public void AnImageIsShownWhereItsTransformPutsIt()
+    {
+        var image = (BaseFreeForm)Design().GetAllObjects<IFreeForm>().Single(f => f.IsImage);
+        var element = (ImageElement)image.Figure;
+        element.ApplyMatrixTransform(Matrix.Create(1, 0, 0, 1, 1000, 0));
+        Assert.True(element.ContainsPoint(new DoublePoint(11000, 8000))); // the view went with it
+
+        // A stretch of a turned image that changes nothing leaves it turned once.
+        image.Angle = 30;
+        var turned = Round(element.ActualFigures.Bounds);
+        element.BeginStretch(false, true, false);
+        element.EndStretch(30, element.GetBounds().CenterPoint);
+        Assert.Equal((10777, 7813, 446, 373), turned);
+        Assert.Equal(turned, Round(element.ActualFigures.Bounds));
     }
 
     [Fact]

@@ -157,9 +157,9 @@ namespace ScanCanvas.SCUIElements
 
         public override void EndStretch(double rotationAngle, Structures.DoublePoint center)
         {
-            // The stretched transform already holds the rotation, so the rotation at stretch end
-            // is added once more about the given center.
-            TransformGroupBeforeRotate = TempTransform.PostConcat(SKMatrix.CreateRotationDegrees((float)rotationAngle, (float)center.X, (float)center.Y));
+            // The stretched transform already holds the rotation, so it is turned back about the
+            // given center to give the transform before rotation.
+            TransformGroupBeforeRotate = TempTransform.PostConcat(SKMatrix.CreateRotationDegrees((float)-rotationAngle, (float)center.X, (float)center.Y));
             // SKMatrix.Empty marks that no stretch is in progress; UpdateToActualFigure checks for
             // it.
             TempTransform = SKMatrix.Empty;
@@ -263,9 +263,10 @@ namespace ScanCanvas.SCUIElements
 
         public override void UpdateFigureView()
         {
-            // Rebuilds from the shape's current matrix, so only derived state such as origin and
-            // path is refreshed.
-            UpdateImage(mShape.AffineTransform);
+            // Rebuilds the shape's matrices and path from the current transform; an element with
+            // no owner yet is rebuilt when its owner takes it.
+            if (OwnerForm != null)
+                UpdateToActualFigure();
         }
 
         public override void UpdateToActualFigure()
