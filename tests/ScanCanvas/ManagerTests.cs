@@ -205,4 +205,22 @@ public class ManagerTests
         Assert.Equal(SKColors.White, bitmap.GetPixel(50, 30));
         Assert.Equal(SKColors.White, bitmap.GetPixel(95, 10));
     }
+
+    [Fact]
+    public void AMovedShapeKeepsItsPlaceWhenItsStrokeChanges()
+    {
+        var shape = new Shape(PathSegmentCollections.FromRect(new Rect(0, 0, 1000, 500)));
+        shape.MoveBy(2000, 0);
+        shape.StrokeThickness = 35;
+        Assert.Equal((2000, 0, 1000, 500), Round(shape.Bounds));
+    }
+
+    [Fact]
+    public void TextOfSpacesHasItsOriginAtZero()
+    {
+        var spaces = new TextPath("  ", "DejaVu Sans", SKFontStyleSlant.Upright, new WinFontWeight(400), 1000, 0, "", 0, -1, 1, 1, "");
+        spaces.Glyphs = new GlyphCollection(new List<GlyphInfo> { new GlyphInfo("", 300), new GlyphInfo("", 300) }, 0, spaces);
+        var origin = ((TextObjectCanvasContainer)new CanvasCreator().CreateTextObjectCanvasContainer(null)).CalcTextOrigin(spaces, true);
+        Assert.Equal((0, 0), (origin.X, origin.Y));
+    }
 }

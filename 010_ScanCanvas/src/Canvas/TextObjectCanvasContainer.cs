@@ -100,10 +100,9 @@ namespace ScanCanvas.Canvas
             // has none.
             var glyphCollection = textPath.Glyphs ?? textGeometryCreator.CreateGeometryString(textPath, sysFontName);
 
-            if (glyphCollection == null) return new DoublePoint();
+            // A text with no glyph figures, such as only spaces, has its origin at zero.
+            if (glyphCollection == null || glyphCollection.Figures.Count == 0) return new DoublePoint();
 
-            // Aggregate throws on an empty sequence, so a collection with no figures fails here
-            // rather than returning an empty point.
             var totalBounds = glyphCollection.Figures.Select(f => f.Bounds).Aggregate(Rect.Union);
 
             // Only the horizontal centre is offset; for bounds spanning 10 to 30 the origin is

@@ -55,8 +55,8 @@ namespace ScanCanvas.SCUIElements
             set
             {
                 strokeThickness = value;
-                // The path is rebuilt from the stored geometry, which drops any earlier rotation,
-                // move or transform applied to mShape.
+                // The path is rebuilt from the stored geometry, which rotations, moves and
+                // transforms keep in step with mShape.
                 if (geometryData != null)
                 {
                     mShape = Skia.Util.ToSkiaPathGeometry(geometryData, Skia.Util.ToFillRule(mShape.FillType));
@@ -166,12 +166,14 @@ namespace ScanCanvas.SCUIElements
         {
             SKMatrix rotation = SKMatrix.CreateRotationDegrees((float)angle);
             mShape.Transform(rotation);
+            geometryData = geometryData?.TransformBy(Skia.Util.ToMatrix(rotation));
             UpdateStrokingPath();
         }
 
         public void Transform(Transform transform)
         {
             mShape.Transform(transform.Matrix.ToSKMatrix());
+            geometryData = geometryData?.TransformBy(transform.Matrix);
             UpdateStrokingPath();
         }
 
@@ -180,6 +182,7 @@ namespace ScanCanvas.SCUIElements
             if (Utils.IsEqual(x, 0, .001) && Utils.IsEqual(y, 0, .001)) return;
             SKMatrix translation = SKMatrix.CreateTranslation((float)x, (float)y);
             mShape.Transform(translation);
+            geometryData = geometryData?.TransformBy(Skia.Util.ToMatrix(translation));
             UpdateStrokingPath();
         }
 

@@ -104,10 +104,11 @@ namespace ScanCanvas.Text
         {
             var fontItems = textPath.FontName.Split(',');
             // A font name with four or more comma-separated fields is read as embroidery-font
-            // parameters; when the generator returns no paths, ordinary font outlines are used.
+            // parameters; when there are none or the generator returns no paths, ordinary font
+            // outlines are used.
             if(textPath?.Owner?.LineProp?.CutDraw == ScanCanvas.Figure.LineProperty.CutDrawType.EMBFONT || fontItems.Length >= 4)
             {
-                var embGeo = GetEmbFontGeometry(textPath);
+                var embGeo = fontItems.Length >= 4 ? GetEmbFontGeometry(textPath) : new List<GlyphInfo>();
                 if(embGeo.Count == 0)
                 {
                     return GetSKFontRun(font, textPath.Text).SelectMany(run => run.GeteGlyphAndWidths()).ToList();
