@@ -378,13 +378,13 @@ namespace ScanCanvas.Canvas {
         /// stretches the mark to the rect's aspect ratio.
         /// </summary>
         private void DrawMark(SKCanvas canvas, Rect rect) {
-            var paint = new SKPaint() {
+            using var paint = new SKPaint() {
                 Style = SKPaintStyle.Fill,
                 Color = SKColor.Parse("FF030000"),
                 IsAntialias = true,
             };
             var skrect = UtilWPF.ToSKRect(rect);
-            var brushPath = SKPath.ParseSvgPathData(AlignMarkSVG);
+            using var brushPath = SKPath.ParseSvgPathData(AlignMarkSVG);
             var wMatrix = skrect.Width / brushPath.TightBounds.Width;
             var hMatrix = skrect.Height / brushPath.TightBounds.Height;
             brushPath.Transform(SKMatrix.CreateScaleTranslation(wMatrix, hMatrix, skrect.Left, skrect.Top));
@@ -399,10 +399,11 @@ namespace ScanCanvas.Canvas {
             // drawn beneath.
             var areas = isIndefiniteLength ? Owner.AlignMarkAreasForTelvarixPrint : Owner.AlignMarkAreas;
             foreach (var area in areas) {
-                canvas.DrawRect(UtilWPF.ToSKRect(area), new SKPaint() {
+                using var white = new SKPaint() {
                     Color = SKColors.White,
                     Style = SKPaintStyle.Fill
-                });
+                };
+                canvas.DrawRect(UtilWPF.ToSKRect(area), white);
             }
             var imgAreas = isIndefiniteLength ? Owner.AlignMarkImageAreasForTelvarixPrint : Owner.AlignMarkImageAreas;
             foreach (var area in imgAreas) {

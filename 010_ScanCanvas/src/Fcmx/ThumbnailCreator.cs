@@ -71,25 +71,27 @@ namespace ScanCanvas.Fcmx
             var image = new SKBitmap((int)imageSize.Width, (int)imageSize.Height, false);
             using var can = new SKCanvas(image);
             can.DrawColor(SKColors.White, SKBlendMode.Src);
-            var trace = new SKPaint
+            using var trace = new SKPaint
             {
                 Color = SKColors.Black,
                 IsStroke = true,
                 IsAntialias = antiAlias,
                 StrokeWidth = thickness,
             };
-            var dashed = new SKPaint
+            using var dash = SKPathEffect.CreateDash(new float[] { 1, 1 }, 0);
+            using var dashed = new SKPaint
             {
                 Color = SKColors.Black,
                 IsStroke = true,
                 IsAntialias = antiAlias,
                 StrokeWidth = thickness,
-                PathEffect = SKPathEffect.CreateDash(new float[] { 1, 1 }, 0),
+                PathEffect = dash,
             };
 
             foreach (var (data, isDashed) in datas)
             {
-                can.DrawPath(data.ToSkiaPathGeometry(FillRule.NonZero), isDashed ? dashed : trace);
+                using var path = data.ToSkiaPathGeometry(FillRule.NonZero);
+                can.DrawPath(path, isDashed ? dashed : trace);
             }
             return image;
         }

@@ -25,8 +25,8 @@ namespace ScanCanvas.Figure
             // is costly.
             if (size == null)
             {
-                // The bitmap is only read for its size and is not disposed here.
-                var bmp = SKBitmap.Decode(Source);
+                // The bitmap is only read for its size.
+                using var bmp = SKBitmap.Decode(Source);
                 size = new DoubleSize(bmp.Width, bmp.Height);
             }
             return size.Value;

@@ -20,14 +20,18 @@ namespace ScanCanvas.SCUIElements
                 using var originalBitmap = SKBitmap.Decode(memoryStream);
                 // Images under 720 on both sides are re-encoded as PNG at full size.
                 if (originalBitmap.Width < 720 && originalBitmap.Height < 720)
-                    return (originalBitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray(), scale);
+                {
+                    using var data = originalBitmap.Encode(SKEncodedImageFormat.Png, 100);
+                    return (data.ToArray(), scale);
+                }
                 // Shrinks so the longer side becomes 720, e.g. 1440x900 gives scale 2 and a
                 // 720x450 result.
                 scale = CalculateImageScale(originalBitmap.Width, originalBitmap.Height);
                 var newSize = new SKSizeI((int)Math.Ceiling(originalBitmap.Width / scale),
                     (int)Math.Ceiling(originalBitmap.Height / scale));
                 using var newBitmap = originalBitmap.Resize(newSize, SKFilterQuality.High);
-                return (newBitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray(), scale);
+                using var newData = newBitmap.Encode(SKEncodedImageFormat.Png, 100);
+                return (newData.ToArray(), scale);
 
             }
             catch (Exception ex)

@@ -518,9 +518,9 @@ namespace ScanCanvas.SCUIElements
                     // In user space the pattern origin is shifted by X and Y scaled through the
                     // render matrix, and then by the layout scale.
                     renderTransform.TransX = (float)((renderTransform.TransX +
-                        p.X * (renderTransform.ScaleX + renderTransform.SkewX)) * p.LayoutTransform.Matrix[0, 0]);
+                        p.X * renderTransform.ScaleX + p.Y * renderTransform.SkewX) * p.LayoutTransform.Matrix[0, 0]);
                     renderTransform.TransY = (float)((renderTransform.TransY +
-                        p.Y * (renderTransform.ScaleY + renderTransform.SkewY)) * p.LayoutTransform.Matrix[1, 1]);
+                        p.X * renderTransform.SkewY + p.Y * renderTransform.ScaleY) * p.LayoutTransform.Matrix[1, 1]);
                 }
                 else
                 {
@@ -706,7 +706,7 @@ namespace ScanCanvas.SCUIElements
                         // are in pixels and converted to canvas units.
                         var scaleX = size.Width / (float)pattern.ViewBox.Width.PixelToSC();
                         var scaleY = size.Height / (float)pattern.ViewBox.Height.PixelToSC();
-                        canvas.Concat(SKMatrix.CreateScaleTranslation(scaleX, scaleY, -topLeft.X, -topLeft.Y));
+                        canvas.Concat(SKMatrix.CreateScaleTranslation(scaleX, scaleY, -topLeft.X * scaleX, -topLeft.Y * scaleY));
                     }
                     else if (pattern.Unit == SvgPaintUnit.UserSpaceOnUse ||
                              pattern.Unit == SvgPaintUnit.ApplicationSpace)
@@ -846,7 +846,7 @@ namespace ScanCanvas.SCUIElements
                     step = length;
                 }
 
-                canvas.DrawBitmap(bitmap, new SKRect(0, 0, width, size.Height));
+                canvas.DrawBitmap(bitmap, new SKRect(0, 0, width, bitmap.Height), new SKRect(0, 0, width, size.Height));
                 canvas.RestoreToCount(save);
                 step += size.Width;
             }

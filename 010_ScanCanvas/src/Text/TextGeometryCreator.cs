@@ -30,11 +30,12 @@ namespace ScanCanvas.Text
 
             public IEnumerable<GlyphInfo> GeteGlyphAndWidths()
             {
-                var shaper = new SKShaper(Font.Typeface);
+                using var shaper = new SKShaper(Font.Typeface);
                 // A trailing space is shaped so the last real glyph also has a following position,
                 // which gives its advance.
                 const int extraChar = 1;
-                var result = shaper.Shape(Text + " ", new SKPaint(Font));
+                using var paint = new SKPaint(Font);
+                var result = shaper.Shape(Text + " ", paint);
 
                 var pathes = result.Codepoints
                     .Take(result.Codepoints.Length - extraChar)
