@@ -55,8 +55,8 @@ namespace ScanCanvas.SCUIElements
             set
             {
                 strokeThickness = value;
-                // The path is rebuilt from the stored geometry, which drops any earlier rotation,
-                // move or transform applied to mShape.
+                // The path is rebuilt from the stored geometry, which rotations, moves and
+                // transforms keep in step with mShape.
                 if (geometryData != null)
                 {
                     mShape = Skia.Util.ToSkiaPathGeometry(geometryData, Skia.Util.ToFillRule(mShape.FillType));
@@ -166,12 +166,14 @@ namespace ScanCanvas.SCUIElements
         {
             SKMatrix rotation = SKMatrix.CreateRotationDegrees((float)angle);
             mShape.Transform(rotation);
+            geometryData = geometryData?.TransformBy(Skia.Util.ToMatrix(rotation));
             UpdateStrokingPath();
         }
 
         public void Transform(Transform transform)
         {
             mShape.Transform(transform.Matrix.ToSKMatrix());
+            geometryData = geometryData?.TransformBy(transform.Matrix);
             UpdateStrokingPath();
         }
 
@@ -180,6 +182,7 @@ namespace ScanCanvas.SCUIElements
             if (Utils.IsEqual(x, 0, .001) && Utils.IsEqual(y, 0, .001)) return;
             SKMatrix translation = SKMatrix.CreateTranslation((float)x, (float)y);
             mShape.Transform(translation);
+            geometryData = geometryData?.TransformBy(Skia.Util.ToMatrix(translation));
             UpdateStrokingPath();
         }
 
@@ -515,9 +518,9 @@ namespace ScanCanvas.SCUIElements
                     // In user space the pattern origin is shifted by X and Y scaled through the
                     // render matrix, and then by the layout scale.
                     renderTransform.TransX = (float)((renderTransform.TransX +
-                        p.X * (renderTransform.ScaleX + renderTransform.SkewX)) * p.LayoutTransform.Matrix[0, 0]);
+                        p.X * renderTransform.ScaleX + p.Y * renderTransform.SkewX) * p.LayoutTransform.Matrix[0, 0]);
                     renderTransform.TransY = (float)((renderTransform.TransY +
-                        p.Y * (renderTransform.ScaleY + renderTransform.SkewY)) * p.LayoutTransform.Matrix[1, 1]);
+                        p.X * renderTransform.SkewY + p.Y * renderTransform.ScaleY) * p.LayoutTransform.Matrix[1, 1]);
                 }
                 else
                 {
@@ -703,7 +706,7 @@ namespace ScanCanvas.SCUIElements
                         // are in pixels and converted to canvas units.
                         var scaleX = size.Width / (float)pattern.ViewBox.Width.PixelToSC();
                         var scaleY = size.Height / (float)pattern.ViewBox.Height.PixelToSC();
-                        canvas.Concat(SKMatrix.CreateScaleTranslation(scaleX, scaleY, -topLeft.X, -topLeft.Y));
+                        canvas.Concat(SKMatrix.CreateScaleTranslation(scaleX, scaleY, -topLeft.X * scaleX, -topLeft.Y * scaleY));
                     }
                     else if (pattern.Unit == SvgPaintUnit.UserSpaceOnUse ||
                              pattern.Unit == SvgPaintUnit.ApplicationSpace)
@@ -843,7 +846,7 @@ namespace ScanCanvas.SCUIElements
                     step = length;
                 }
 
-                canvas.DrawBitmap(bitmap, new SKRect(0, 0, width, size.Height));
+                canvas.DrawBitmap(bitmap, new SKRect(0, 0, width, bitmap.Height), new SKRect(0, 0, width, size.Height));
                 canvas.RestoreToCount(save);
                 step += size.Width;
             }

@@ -30,11 +30,12 @@ namespace ScanCanvas.Text
 
             public IEnumerable<GlyphInfo> GeteGlyphAndWidths()
             {
-                var shaper = new SKShaper(Font.Typeface);
+                using var shaper = new SKShaper(Font.Typeface);
                 // A trailing space is shaped so the last real glyph also has a following position,
                 // which gives its advance.
                 const int extraChar = 1;
-                var result = shaper.Shape(Text + " ", new SKPaint(Font));
+                using var paint = new SKPaint(Font);
+                var result = shaper.Shape(Text + " ", paint);
 
                 var pathes = result.Codepoints
                     .Take(result.Codepoints.Length - extraChar)
@@ -104,10 +105,11 @@ namespace ScanCanvas.Text
         {
             var fontItems = textPath.FontName.Split(',');
             // A font name with four or more comma-separated fields is read as embroidery-font
-            // parameters; when the generator returns no paths, ordinary font outlines are used.
+            // parameters; when there are none or the generator returns no paths, ordinary font
+            // outlines are used.
             if(textPath?.Owner?.LineProp?.CutDraw == ScanCanvas.Figure.LineProperty.CutDrawType.EMBFONT || fontItems.Length >= 4)
             {
-                var embGeo = GetEmbFontGeometry(textPath);
+                var embGeo = fontItems.Length >= 4 ? GetEmbFontGeometry(textPath) : new List<GlyphInfo>();
                 if(embGeo.Count == 0)
                 {
                     return GetSKFontRun(font, textPath.Text).SelectMany(run => run.GeteGlyphAndWidths()).ToList();
