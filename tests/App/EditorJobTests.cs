@@ -59,6 +59,30 @@ public class EditorJobTests
     }
 
     [Fact]
+    public void Job5_ALineTurnedByTwoFingersWhoseLineGoesPastLevelTurnsOnTheSameWay()
+    {
+        using var device = new DeviceRun();
+        device.Run($"""
+            tap agree_eula_button
+            tap layout_my_creation_create
+            tap satin_btn
+            stroke embroidery_draw_scroll_view 200 1500 800 1500
+            tab main_edit_toolbar Select
+            down embroidery_draw_scroll_view 500 1500
+            up 500 1500
+            pinch embroidery_draw_scroll_view 600 1500 400 1500 577 1564 423 1436
+            pinch embroidery_draw_scroll_view 400 1540 600 1460 400 1460 600 1540
+            png editable_view {device.File("turned.png")}
+
+            """);
+
+        // turned clockwise, then further clockwise (the fingers' line passing level) until the canvas' bottom edge stops it
+        using var turned = SKBitmap.Decode(device.File("turned.png"));
+        Assert.True(Dark(turned, 400, 1378) && Dark(turned, 600, 1606), "falling to the right");
+        Assert.True(White(turned, 400, 1556) && White(turned, 600, 1428), "not flipped to rise to the right");
+    }
+
+    [Fact]
     public void Job6_TheBackgroundComesFromTheGalleryOrTheCameraTakesItsOpacityAndIsDeletedAndARefusedPermissionIsExplained()
     {
         using var device = new DeviceRun();

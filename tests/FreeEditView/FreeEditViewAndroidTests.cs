@@ -57,4 +57,26 @@ public class FreeEditViewAndroidTests
             File.Delete(png);
         }
     }
+
+    [Fact]
+    public void TwoFingersTurningAreReportedFromTheSecondFingersDownToItsUp()
+    {
+        var calls = new List<string>();
+        var detector = new RotateGestureDetector(new RotateListener(calls));
+        void Fingers(MotionEventActions action, params float[] ys) => detector.OnTouchEvent(MotionEvent.Obtain(0, 0, action, new float[] { 100, 300 }[..ys.Length], ys));
+        Fingers(MotionEventActions.Down, 300);
+        Fingers(MotionEventActions.Pointer2Down, 300, 300);
+        Fingers(MotionEventActions.Move, 300, 320);
+        Fingers(MotionEventActions.Pointer2Up, 300, 320);
+        Fingers(MotionEventActions.Up, 300);
+        Assert.Equal(("start", "end"), (calls[0], calls[^1]));
+        Assert.Contains("rotate", calls);
+    }
+
+    private class RotateListener(List<string> calls) : RotateGestureDetector.IRotateGestureListener
+    {
+        public void OnRotateStart() => calls.Add("start");
+        public void OnRotate(RotateGestureDetector detector) => calls.Add("rotate");
+        public void OnRotateEnd() => calls.Add("end");
+    }
 }

@@ -21,16 +21,16 @@ namespace FreeEditView.Android.Views {
                 lastAngle = null;
             }
             else {
-                // With two pointers the action is usually a pointer action and not Down, so this
-                // start callback may not fire.
-                if (ev.Action == MotionEventActions.Down) {
+                // Two fingers start with the pointer-down of the finger that makes two, never with Down.
+                if (ev.ActionMasked == MotionEventActions.PointerDown) {
                     listener?.OnRotateStart();
                 }
                 var angle = ComputeAngle(ev);
                 if (lastAngle.HasValue) {
                     // Angle is a per-event change in degrees, not a running total; for example,
-                    // 0.1 rad comes out as about 5.73°.
-                    Angle = ToDegrees(angle - lastAngle.Value);
+                    // 0.1 rad comes out as about 5.73°. The change is taken within ±180° so that
+                    // crossing the wrap of atan2 from pi to -pi stays a small change.
+                    Angle = ToDegrees(Math.IEEERemainder(angle - lastAngle.Value, 2 * Math.PI));
                     listener?.OnRotate(this);
                 }
                 lastAngle = angle;
