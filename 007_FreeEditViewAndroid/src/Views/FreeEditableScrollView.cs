@@ -101,9 +101,8 @@ namespace FreeEditView.Android.Views {
             layoutParams.Height = Height;
             EditableView.LayoutParameters = layoutParams;
             var gestureLayoutParams = (LayoutParams)GestureView.LayoutParameters;
-            // The gesture view is sized Height by Height, so it is square and not the width of
-            // this view.
-            gestureLayoutParams.Width = Height;
+            // The gesture view is sized like this view, so it covers the canvas it mirrors.
+            gestureLayoutParams.Width = Width;
             gestureLayoutParams.Height = Height;
             GestureView.LayoutParameters = gestureLayoutParams;
             this.ScrollTo(0, 0);
