@@ -55,7 +55,7 @@ namespace FreeEditView.Core
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.Width, this.Height, this.MatType);
         }
 
         /// <summary>

@@ -317,10 +317,10 @@ namespace FreeEditView.Core
                 float textSizePX = CanvasSizeTextSize;
                 string text = GetCanvasSizeString(canvasRectInSC);
                 // The font is matched to the last character that is neither a digit nor
-                // punctuation, so unit text in any script renders. A whitespace character falls
-                // back to the default typeface.
+                // punctuation, so unit text in any script renders. A whitespace character, or one
+                // that no typeface matches, falls back to the default typeface.
                 char lastText = text.Where(c => !Char.IsPunctuation(c) && !Char.IsNumber(c)).LastOrDefault();
-                var font = Char.IsWhiteSpace(lastText) ? SKTypeface.Default.ToFont(textSizePX) : SKFontManager.Default.MatchCharacter(lastText)?.ToFont(textSizePX);
+                var font = Char.IsWhiteSpace(lastText) ? SKTypeface.Default.ToFont(textSizePX) : SKFontManager.Default.MatchCharacter(lastText)?.ToFont(textSizePX) ?? SKTypeface.Default.ToFont(textSizePX);
                 using (SKPaint paint = new SKPaint() { Typeface = font.Typeface, TextSize = font.Size })
                 {
                     float textWidth = paint.MeasureText(text);

@@ -138,6 +138,9 @@ public class FreeEditViewCoreTests
         Assert.Equal(Shapes(vm), Shapes(loaded));
         Assert.Equal(1, loaded.Document.FreeFormsScaleMap[loaded.Document.GetBackgroundObjectId()]);
 
+        // The size label shown in Sew, here a text with no letter to pick its font by.
+        loaded.IsShowCanvasSizeText = true;
+        loaded.GetCanvasSizeString = _ => "100/100";
         using var bitmap = new SKBitmap(1000, 1200);
         using (var canvas = new SKCanvas(bitmap))
         {
@@ -157,6 +160,7 @@ public class FreeEditViewCoreTests
         var legal = new FreeEditCanvasSize(CanvasMatType.LegalL);
         vm.Document.ChangeCanvasSize(legal);
         Assert.True(legal.Width > legal.Height);
+        Assert.Contains(new FreeEditCanvasSize(CanvasMatType.LegalL), new HashSet<FreeEditCanvasSize> { legal });
         Assert.Equal((0, 0, Math.Round(legal.Width * 100), Math.Round(legal.Height * 100)), Round(vm.Document.DrawManager.CanvasManager.CanvasArea));
 
         vm.Document.ChangeCanvasSize(new FreeEditCanvasSize(150, 80));
