@@ -55,10 +55,9 @@ namespace FreeEditView.Core
             var right = Math.Min(rect.Right, canvasArea.Right);
             var bottom = Math.Min(rect.Bottom, canvasArea.Bottom);
 
-            // Math.Abs keeps the size non-negative even when the rect lies wholly outside the
-            // canvas.
-            double width = Math.Abs(right - left);
-            double height = Math.Abs(bottom - top);
+            // Along an axis where the rect lies wholly outside the canvas, nothing is inside, so 0.
+            double width = Math.Max(0, right - left);
+            double height = Math.Max(0, bottom - top);
 
             // Returns the larger of the two inside-to-full ratios. A rect with zero width or
             // height makes that ratio's division non-finite.
