@@ -130,6 +130,7 @@ public class EditorJobTests
             wait main_edit_save_tev
             tap main_edit_save_tev
             tap tvSaveAs
+            screen
             type edit_text 12345678901234567890123456789012345678901234567890123
             answer positive
             wait main_edit_save_tev
@@ -139,6 +140,7 @@ public class EditorJobTests
 
             """);
         Assert.Contains("edit_text TextInputEditText \"Rose\"", output);
+        Assert.Contains("edit_text TextInputEditText \"Rose\"", output[output.IndexOf("> tap tvSaveAs")..]); // save as starts from the name
         Assert.Contains("toast: \"Saved.\"\ntoast: \"Saved.\"\ntoast: \"Saved.\"\n", output);
         var saved = Directory.GetDirectories(Path.Combine(device.Data, "files", "MyCreations")).Select(Path.GetFileName).ToList();
         Assert.Equal(2, saved.Count); // the second save replaced the first

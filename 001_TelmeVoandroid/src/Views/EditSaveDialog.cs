@@ -73,6 +73,9 @@ public class EditSaveDialog : AppCompatDialogFragment
             new InputFilterLengthFilter(49)
         });
         editText.AddTextChangedListener(new SaveEditTextChangeImp(editText));
+        // The field starts with the name being saved, if any, for the user to keep or change.
+        editText.Text = fileName;
+        editText.SetSelection(editText.Text.Length);
     }
 
     public override void OnStart()
