@@ -987,6 +987,7 @@ namespace TelmeVo.android.Views
 
 						using var bitmapStream = new MemoryStream();
 						bitmap.Compress(Bitmap.CompressFormat.Png, 100, bitmapStream);
+						bitmap.Recycle();
 						// The size limit is checked on the PNG bytes after scaling, not on the
 						// picked file, because those bytes are what gets stored as base64.
 						if (bitmapStream.ToArray().Length > ViewModel.MaxImportImageSize)
@@ -1087,8 +1088,10 @@ namespace TelmeVo.android.Views
 			}
 			catch
 			{
-				// On any exception the indicator may still be shown, since it is only hidden after
-				// CreatePesx returns.
+				// On any exception the indicator is hidden, so back works again, and the error is
+				// shown.
+				UpdateIndicatorView(false);
+				DialogUtil.ShowNoTitleOKDialog(this, I18N.ErrorInternal);
 				ViewModel.ResetEditViewScale = true;
 			}
 		}
