@@ -88,11 +88,11 @@ public class MachineSearchFragment : BaseFragment<MachineSearchViewModel>
         StartSearch();
         ViewModel.SearchedMachineAction = receivedMachineInfo =>
         {
-            // The adapter data is updated on the calling thread, while the redraw is posted to the
-            // main thread.
-            listAdapter?.Update(ConvertToTitleDetail(receivedMachineInfo), ViewModel.SelectedMachine?.MacAddress ?? string.Empty);
+            // The adapter data is updated and redrawn together on the main thread, so the list
+            // never sees rows it was not told of.
             MainThread.BeginInvokeOnMainThread(() =>
             {
+                listAdapter?.Update(ConvertToTitleDetail(receivedMachineInfo), ViewModel.SelectedMachine?.MacAddress ?? string.Empty);
                 listAdapter?.NotifyDataSetChanged(); 
             });
         };
