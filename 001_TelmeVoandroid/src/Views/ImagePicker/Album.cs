@@ -84,7 +84,7 @@ public class Album : Object, IParcelable
         dest.WriteString(this.Id);
         dest.WriteParcelable(this.CoverUri, ParcelableWriteFlags.None);
         dest.WriteString(this.AlbumName);
-        dest.WriteLong(this.Count);
+        dest.WriteInt(this.Count);
     }
 
     public string GetDisplayName(Context b)

@@ -131,7 +131,7 @@ namespace TelmeVo.android.Views.ImagePicker
             var result = 1;
             result = 31 * result + Long.ValueOf(Id).GetHashCode();
             result = MimeType != null ? 31 * result + MimeType.GetHashCode() : result;
-            result = 31 * result + ContentUri.GetHashCode();
+            result = ContentUri != null ? 31 * result + ContentUri.GetHashCode() : result;
             result = 31 * result + Long.ValueOf(Size).GetHashCode();
             result = 31 * result + Long.ValueOf(Duration).GetHashCode();
             return result;
