@@ -46,16 +46,21 @@ public class MainActivity : BaseAppCompatActivity<MainViewModel>
         };
 
         var fragmentTransaction = SupportFragmentManager.BeginTransaction();
-        // The first fragment is added only on a fresh start. After a restore, the fragment manager
-        // brings back the fragments it already holds.
+        // The first fragment is added only on a fresh start, at once, so that selecting its tab
+        // finds it. After a restore, the fragment manager brings back the fragments it already
+        // holds, and the one shown is found again by its saved tag.
         if (savedInstanceState == null ||
             string.IsNullOrEmpty(savedInstanceState.GetString(KEY_CURRENT_FRAGMENT)))
         {
             currentFragment = new MyCreationsFragment();
             fragmentTransaction.Add(Resource.Id.content_frame, currentFragment, typeof(MyCreationsFragment).Name)
-                .Show(currentFragment).Commit();
+                .Show(currentFragment).CommitNow();
             mainBottomView.SelectedItemId = Resource.Id.nav_my_creations;
             this.ShowEditNotSaveAlert();
+        }
+        else
+        {
+            currentFragment = SupportFragmentManager.FindFragmentByTag(savedInstanceState.GetString(KEY_CURRENT_FRAGMENT));
         }
 
         // Until the licence is accepted, logs are not sent. They are sent after EULAActivity
@@ -166,8 +171,8 @@ public class MainActivity : BaseAppCompatActivity<MainViewModel>
 
     protected override void OnSaveInstanceState(Bundle outState)
     {
-        // The saved class name only marks that a fragment existed. OnCreate uses it to skip
-        // creating a duplicate.
+        // The saved class name is the shown fragment's tag. OnCreate uses it to skip creating a
+        // duplicate and to find that fragment again.
         outState.PutString(KEY_CURRENT_FRAGMENT, currentFragment?.Class?.SimpleName??"");
         base.OnSaveInstanceState(outState);
     }
