@@ -78,6 +78,8 @@ namespace TelmeVo.android.Views.Main.Fragment
 		public override void OnViewCreated(View view, Bundle? savedInstanceState)
 		{
 			base.OnViewCreated(view, savedInstanceState);
+			// A view made again while the fragment stays attached takes the shadow off again.
+			SetActivityTitleBarElevation(false);
 
 			view!.FindViewById<TextView>(Resource.Id.main_title)!.Text = TelmeVo.Core.I18N.MainTitle;
 			AppToolbar!.MenuItemClick += OnClickMenu;
@@ -115,7 +117,7 @@ namespace TelmeVo.android.Views.Main.Fragment
 					mainRootLayout?.AddView(bottomSelectView);
 					var constraintSet = new ConstraintSet();
 					// Anchoring and sizing need the bar's own id; the constraints apply to the
-					// activity root, so the bar outlives this fragment's view.
+					// activity root, from which the bar is removed with this fragment's view.
 					constraintSet.Connect(bottomSelectView.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, (int)AppGlobal.DimensionPixelSize(Context!, 2131099652));
 					constraintSet.Connect(bottomSelectView.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
 					constraintSet.Connect(bottomSelectView.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
@@ -162,6 +164,7 @@ namespace TelmeVo.android.Views.Main.Fragment
 		public override void OnDestroyView()
 		{
 			base.OnDestroyView();
+			mainRootLayout?.RemoveView(bottomSelectView);
 			SetActivityTitleBarElevation(true);
 		}
 
