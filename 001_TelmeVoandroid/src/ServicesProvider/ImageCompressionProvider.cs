@@ -336,9 +336,9 @@ namespace TelmeVo.android.ServicesProvider
                     quality -= 10; 
                     if (quality <= 0)
                     {
-                        // When quality reaches 0 this returns the first, full-quality encoding,
-                        // which is above the limit.
-                        return stream.ToArray(); 
+                        // When quality reaches 0 this returns the last encoding tried, at
+                        // quality 10, which is still above the limit.
+                        return compressedData; 
                     } 
                     using (MemoryStream compressedStream = new MemoryStream())
                     {
