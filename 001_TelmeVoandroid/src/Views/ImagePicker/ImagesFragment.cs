@@ -140,13 +140,14 @@ namespace TelmeVo.android.Views.ImagePicker
             }
 
             /// <summary>
-            /// Reading and decoding run on a worker thread. When that work returns false,
+            /// Reading and decoding run on a worker thread. When that work returns false or fails,
             /// EmptyImage(false) is posted.
             /// </summary>
             public void OnMediaClick(Album album, MediaItem item, int adapterPosition)
             {
             if(ImagePickerFragment.PickModel == ImagePickerFragment.ImagePickMode.Normal)
             {
+                    ViewModel.ChangePatternImage(ImageMessageModel.EmptyImage(true));
                  #pragma warning disable CS4014
                 _=Task.Run(()=>{
                        return  GetCompressImage(item, result=>{
@@ -159,16 +160,14 @@ namespace TelmeVo.android.Views.ImagePicker
                         });
                     }).ContinueWith(obj=>{
                         // Result is false for a null item, a null buffer, or a mode other than
-                        // Normal.
-                        if(!obj.Result || ViewModel == null)
+                        // Normal; a failed read or decode faults the task.
+                        if(obj.IsFaulted || !obj.Result || ViewModel == null)
                         {
                             ViewModel.ChangePatternImage(ImageMessageModel.EmptyImage(false));
                             return;
                         }
                     });
                     #pragma warning restore CS4014
-
-                    ViewModel.ChangePatternImage(ImageMessageModel.EmptyImage(true));   
             }
                 // The click is forwarded to the activity listener in every pick mode.
                 if(Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
@@ -194,14 +193,14 @@ namespace TelmeVo.android.Views.ImagePicker
                 if(ImagePickerFragment.PickModel == ImagePickerFragment.ImagePickMode.Normal)
                 {
 
-                  var stream  =   Context.ContentResolver.OpenInputStream(item.ContentUri);
-                   using (var memoryStream = new MemoryStream())
+                  var stream  =   new MemoryStream();
+                   using (var input = Context.ContentResolver.OpenInputStream(item.ContentUri))
                    {
+                   input.CopyTo(stream);
                    stream.Seek(0, SeekOrigin.Begin);
-                   stream.CopyTo(memoryStream);
                     // The limit is compared against the raw byte count of the file, before any
-                    // decoding.
-                    if(memoryStream.ToArray().Length > ViewModel.MaxImageSize)
+                    // decoding; the copy, rewound, is what gets decoded.
+                    if(stream.Length > ViewModel.MaxImageSize)
                     {
                         if(resultCallback != null)
                         {
