@@ -8,7 +8,7 @@ namespace TelmeVo.Tests.App;
 /// <summary>Settings as a user reaches them on the device: bottom navigation, then machine search, support and Information.</summary>
 public class SettingsJobTests
 {
-    private const string ToMachineSearch = "menu nav_setting\ntap settings_machine_linear\nwait\nscreen\n";
+    private const string ToMachineSearch = "menu nav_setting\ntap settings_machine_linear\nwait \"Sewing Room\"\nscreen\n";
 
     [Fact]
     public async Task Job11_MachineSearchListsTheMachinesFoundAndTheOneSelectedStaysSelectedAtTheNextStart()
